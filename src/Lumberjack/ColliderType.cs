@@ -1,0 +1,15 @@
+namespace Lumberjack
+{
+
+public enum ColliderType
+{
+    /// <summary>
+    /// First value, so a default-initialized ColliderType is NULL.
+    /// </summary>
+    NULL,
+
+    LINE,
+    CIRCLE
+}
+
+}

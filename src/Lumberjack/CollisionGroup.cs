@@ -1,0 +1,15 @@
+namespace Lumberjack
+{
+    public enum CollisionGroup
+    {
+        /// <summary>
+        /// ALL is zero, so an unset group defaults to it.
+        /// </summary>
+        ALL,
+        PLAYER,
+        ENEMY,
+        TERRAIN,
+        SENSOR,
+    }
+
+}

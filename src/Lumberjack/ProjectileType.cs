@@ -1,0 +1,13 @@
+namespace Lumberjack
+{
+    public enum ProjectileType
+    {
+        Rock,
+        Arrow,
+
+        /// <summary>
+        /// Sentinel meaning no projectile type.
+        /// </summary>
+        NULL
+    }
+}

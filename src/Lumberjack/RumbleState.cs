@@ -1,0 +1,16 @@
+namespace Lumberjack
+{
+    public enum RumbleState
+    {
+        Waiting,       
+        FadeIn,  
+        Sustain,
+        FadeOut,
+        /// <summary>
+        /// Dead marks a rumble to be removed.
+        /// </summary>
+        Dead            // removed
+    }
+
+
+}

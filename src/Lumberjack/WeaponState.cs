@@ -1,0 +1,12 @@
+namespace Lumberjack
+{
+    public enum WeaponState
+    {
+        /// <summary>
+        /// None is the default value.
+        /// </summary>
+        None,
+        Axe,
+        Chainsaw,
+    }
+}
