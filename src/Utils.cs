@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
@@ -9,8 +10,32 @@ using Microsoft.Xna.Framework.Content;
 class Utils
 {
     static Color[] pixels;
+
+    /// <summary>
+    /// Saves what is in the back buffer as the next free screenshots/screenshot_NNNN.png in the
+    /// folder the game runs from.
+    /// </summary>
     public static void TakeScreenCap( GraphicsDevice device )
     {
+        int width = device.PresentationParameters.BackBufferWidth;
+        int height = device.PresentationParameters.BackBufferHeight;
+
+        pixels = new Color[width * height];
+        device.GetBackBufferData( pixels );
+
+        string folder = Path.Combine( AppContext.BaseDirectory, "screenshots" );
+        Directory.CreateDirectory( folder );
+
+        int number = 1;
+        while( File.Exists( Path.Combine( folder, string.Format( "screenshot_{0:D4}.png", number ) ) ) )
+            number++;
+
+        using( Texture2D shot = new Texture2D( device, width, height ) )
+        using( FileStream stream = File.Create( Path.Combine( folder, string.Format( "screenshot_{0:D4}.png", number ) ) ) )
+        {
+            shot.SetData( pixels );
+            shot.SaveAsPng( stream, width, height );
+        }
     }
 
     /// <summary>

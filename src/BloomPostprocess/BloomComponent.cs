@@ -208,6 +208,7 @@ namespace BloomPostprocess
             parameters["BaseSaturation"].SetValue(Settings.BaseSaturation);
 
             GraphicsDevice.Textures[1] = sceneRenderTarget;
+            parameters["BaseTexture"].SetValue(sceneRenderTarget);
             
             Viewport viewport = GraphicsDevice.Viewport;
 

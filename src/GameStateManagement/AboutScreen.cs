@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 using Lumberjack;
 
 namespace GameStateManagement
@@ -85,7 +84,7 @@ namespace GameStateManagement
             // returning to it from another screen restores the track.
             if(!IsExiting && !coveredByOtherScreen)
             {
-                Audio.SetState(MusicState.MenuMusic);
+                Audio.SetState(Lumberjack.MusicState.MenuMusic);
             }
         }
 

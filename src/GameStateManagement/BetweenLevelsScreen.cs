@@ -198,11 +198,11 @@ namespace GameStateManagement
             {
                 if (!summaryDismissed)
                 {
-                    Audio.SetState(MusicState.LevelClearMusic);
+                    Audio.SetState(Lumberjack.MusicState.LevelClearMusic);
                 }
                 else
                 {
-                    Audio.SetState(MusicState.LevelMusic);
+                    Audio.SetState(Lumberjack.MusicState.LevelMusic);
                 }
             }
 

@@ -215,11 +215,11 @@ namespace GameStateManagement
                 // Boss music plays only on the final level once the boulders have fallen.
                 if (m_Level.LevelNumber == 19 && m_BouldersDropped)
                 {
-                    Audio.SetState(MusicState.BossMusic);
+                    Audio.SetState(Lumberjack.MusicState.BossMusic);
                 }
                 else
                 {
-                    Audio.SetState(MusicState.LevelMusic);
+                    Audio.SetState(Lumberjack.MusicState.LevelMusic);
                 }
             }
 
@@ -855,11 +855,11 @@ namespace GameStateManagement
                     if (i != j)
                     {
                         // A pair is tested when the two colliders are in different groups, or when
-                        // the first one's group is NONE or SENSOR, so those groups also hit
+                        // the first one's group is ALL or SENSOR, so those groups also hit
                         // members of their own group. Both (i, j) and (j, i) are visited, and
                         // ApplyCollision runs only on the first of each pair. Each side therefore
                         // gets its response on its own pass.
-                        if (m_Colliders[i].GroupID != m_Colliders[j].GroupID || m_Colliders[i].GroupID == CollisionGroup.NONE || m_Colliders[i].GroupID == CollisionGroup.SENSOR)
+                        if (m_Colliders[i].GroupID != m_Colliders[j].GroupID || m_Colliders[i].GroupID == CollisionGroup.ALL || m_Colliders[i].GroupID == CollisionGroup.SENSOR)
                         {
                             // The response object from the previous pair is marked invalid before
                             // it is replaced. Anything still holding it will not treat it as a

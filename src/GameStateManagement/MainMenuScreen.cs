@@ -244,7 +244,7 @@ namespace GameStateManagement
             // exiting.
             if (!IsExiting && !coveredByOtherScreen)
             {
-                Audio.SetState(MusicState.MenuMusic);
+                Audio.SetState(Lumberjack.MusicState.MenuMusic);
             }
         }
 

@@ -143,7 +143,7 @@ namespace GameStateManagement
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
             if (!IsExiting && !coveredByOtherScreen)
-                Audio.SetState(MusicState.MenuMusic);
+                Audio.SetState(Lumberjack.MusicState.MenuMusic);
 
 
             // Moves 20% of the remaining distance each update, an exponential ease toward the

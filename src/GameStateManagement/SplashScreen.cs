@@ -105,7 +105,7 @@ namespace GameStateManagement
 		{
 			if( !IsExiting && !coveredByOtherScreen )
 			{
-				Audio.SetState( MusicState.MenuMusic );
+				Audio.SetState( Lumberjack.MusicState.MenuMusic );
 			}
 
 			// Phase of the bobbing prompt, advancing 3 radians per second of total game time.

@@ -88,7 +88,7 @@ namespace GameStateManagement
 
             if (!IsExiting && !coveredByOtherScreen)
             {
-                Audio.SetState(MusicState.LevelMusic);
+                Audio.SetState(Lumberjack.MusicState.LevelMusic);
             }
 
             // Phase for the bobbing prompt; at 2 radians per second one bob cycle lasts about 3.14

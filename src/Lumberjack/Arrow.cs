@@ -42,7 +42,7 @@ namespace Lumberjack
         {
             base.Update(gameTime);
 
-            if (!m_Initialized || !ad)
+            if (!m_Initialized || !m_Active)
                 return;
 
             // Atan2 of the reversed direction points the sprite along the flight path; a zero

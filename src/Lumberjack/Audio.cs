@@ -78,6 +78,8 @@ namespace Lumberjack
             // effect at once.
             musicCategory.SetVolume(Globals.MUSIC_VOLUME);
             soundCategory.SetVolume(Globals.SOUND_VOLUME);
+            // The engine applies cue variables such as Volume and retires finished cues here.
+            audioEngine.Update();
         }
 
         /**

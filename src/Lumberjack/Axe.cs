@@ -67,7 +67,7 @@ namespace Lumberjack
         public override void Update(GameTime gameTime)
         {
             base.Update(gameTime);
-            if (!m_Initialized || !ad) { return; }
+            if (!m_Initialized || !m_Active) { return; }
 
             LineCollider col;
             // The indices 0, 1 and 2 follow the order Init adds the colliders, so reordering those

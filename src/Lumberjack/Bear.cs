@@ -217,7 +217,7 @@ namespace Lumberjack
             // attacks, leaving drag to slow it.
             if (Vector2.Distance(Position, m_CurrentTarget) > 128)
             {
-                Vector2 desire = m_CurrentTarget - desiredPos;
+                Vector2 desire = m_CurrentTarget - Position;
                 desire.Normalize();
 
                 m_Velocity += desire * new Vector2(xSpeed, ySpeed) * (float)gameTime.ElapsedGameTime.TotalSeconds;

@@ -67,8 +67,8 @@ namespace Lumberjack
             base.Update(gameTime);
 
             // Position changes between frames are only copied to the sensor while the trap is
-            // initialized and ad is set.
-            if (!m_Initialized || !ad)
+            // initialized and active.
+            if (!m_Initialized || !m_Active)
                 return;
 
             ((m_Colliders[0] as LineCollider)).V1 = Position + new Vector2(-68, 0);

@@ -83,7 +83,7 @@ namespace Lumberjack
                 // Speed is added every frame rather than per second, so the acceleration depends
                 // on frame rate.
                 m_Velocity += m_Direction * m_Speed;
-                m_World += m_Velocity;
+                m_Position += m_Velocity;
 
                 // Lands as soon as it passes the destination on any axis it moves along. An axis
                 // where start equals destination never causes a landing.
@@ -110,7 +110,7 @@ namespace Lumberjack
             // direction.
             if( !m_Landed )
             {
-                m_Direction = m_Destination - m_World;
+                m_Direction = m_Destination - m_Position;
                 m_Direction.Normalize();
 
                 m_StartPosition = Position;

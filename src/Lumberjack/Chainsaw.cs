@@ -77,7 +77,7 @@ namespace Lumberjack
         {
             base.Update(gameTime);
 
-            if (!m_Initialized || !Enabled)
+            if (!m_Initialized || !m_Active)
             {
                 return;
             }

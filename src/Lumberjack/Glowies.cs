@@ -144,7 +144,7 @@ namespace Lumberjack
         {
             base.Update(gameTime);
 
-            if (!m_Initialized || !IsActive)
+            if (!m_Initialized || !m_Active)
             {
                 return;
             }

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 
 using GameStateManagement;
 
@@ -70,6 +69,9 @@ namespace Lumberjack
             // Must run before anything checks trial state, so the -trial switch is seen by every
             // screen.
             Guide.SimulateTrialMode = Globals.TRIAL;
+            Globals.TRIAL = Guide.IsTrialMode;
+
+            Globals.PC_CONTROLS = !CheckForAnyControllers();
 
             m_SpriteBatch = new SpriteBatch( GraphicsDevice );
             m_ScreenManager = new ScreenManager(this);
@@ -267,7 +269,7 @@ namespace Lumberjack
         /// <summary>
         /// Saves CurrentSave after the base handler, on every exit path that raises Exiting.
         /// </summary>
-        protected override void OnExiting(Object sender, EventArgs args)
+        protected override void OnExiting(Object sender, ExitingEventArgs args)
         {
             base.OnExiting(sender, args);
             Globals.SaveGame(Globals.CurrentSave);

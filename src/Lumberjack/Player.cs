@@ -918,9 +918,9 @@ namespace Lumberjack
                 {
                     // This branch discards the current velocity and instead pushes 0.1 away from
                     // -Camera.Position.X, on the side the player is on.
-                    if( ac.X > -SceneManager.Camera.Position.X && !SceneManager.Camera.InFrustum( Position, new Vector2( -256, 0 ) ) || ac.X < -SceneManager.Camera.Position.X && !SceneManager.Camera.InFrustum( Position, new Vector2( -128, 0 ) ) )
+                    if( m_Position.X > -SceneManager.Camera.Position.X && !SceneManager.Camera.InFrustum( Position, new Vector2( -256, 0 ) ) || m_Position.X < -SceneManager.Camera.Position.X && !SceneManager.Camera.InFrustum( Position, new Vector2( -128, 0 ) ) )
                     {
-                        ac -= m_Velocity;
+                        m_Position -= m_Velocity;
                         m_Velocity = Vector2.Zero;
 
                         if( Position.X > -SceneManager.Camera.Position.X )
@@ -936,9 +936,9 @@ namespace Lumberjack
 
                 case( PlayerState.Running ):
                 {
-                    if( ac.X > -SceneManager.Camera.Position.X && !SceneManager.Camera.InFrustum( Position, new Vector2( -256, 0 ) ) || ac.X < -SceneManager.Camera.Position.X && !SceneManager.Camera.InFrustum( Position, new Vector2( -128, 0 ) ) )
+                    if( m_Position.X > -SceneManager.Camera.Position.X && !SceneManager.Camera.InFrustum( Position, new Vector2( -256, 0 ) ) || m_Position.X < -SceneManager.Camera.Position.X && !SceneManager.Camera.InFrustum( Position, new Vector2( -128, 0 ) ) )
                     {
-                        ac -= m_Velocity;
+                        m_Position -= m_Velocity;
                         m_Velocity = Vector2.Zero;
 
                         if( Position.X > -SceneManager.Camera.Position.X )
@@ -986,9 +986,9 @@ namespace Lumberjack
 
                 case( PlayerState.LightAttacking ):
                 {
-                    if( ac.X > -SceneManager.Camera.Position.X && !SceneManager.Camera.InFrustum( Position, new Vector2( -256, 0 ) ) || ac.X < -SceneManager.Camera.Position.X && !SceneManager.Camera.InFrustum( Position, new Vector2( -128, 0 ) ) )
+                    if( m_Position.X > -SceneManager.Camera.Position.X && !SceneManager.Camera.InFrustum( Position, new Vector2( -256, 0 ) ) || m_Position.X < -SceneManager.Camera.Position.X && !SceneManager.Camera.InFrustum( Position, new Vector2( -128, 0 ) ) )
                     {
-                        ac -= m_Velocity;
+                        m_Position -= m_Velocity;
                         m_Velocity = Vector2.Zero;
 
                         if( Position.X > -SceneManager.Camera.Position.X )
@@ -1049,9 +1049,9 @@ namespace Lumberjack
 
                 case( PlayerState.HeavyAttacking ):
                 {
-                    if( ac.X > -SceneManager.Camera.Position.X && !SceneManager.Camera.InFrustum( Position, new Vector2( -256, 0 ) ) || ac.X < -SceneManager.Camera.Position.X && !SceneManager.Camera.InFrustum( Position, new Vector2( -128, 0 ) ) )
+                    if( m_Position.X > -SceneManager.Camera.Position.X && !SceneManager.Camera.InFrustum( Position, new Vector2( -256, 0 ) ) || m_Position.X < -SceneManager.Camera.Position.X && !SceneManager.Camera.InFrustum( Position, new Vector2( -128, 0 ) ) )
                     {
-                        ac -= m_Velocity;
+                        m_Position -= m_Velocity;
                         m_Velocity = Vector2.Zero;
 
                         if( Position.X > -SceneManager.Camera.Position.X )
@@ -1360,7 +1360,7 @@ namespace Lumberjack
                 case( ItemType.BearTrap ):
                 {
                     // Idle items only, so a trap that has been sprung does not hurt again.
-                    if( item.State == ItemState.Idle )
+                    if( item.State == ItemState.NotHeld )
                     {
                         Damage( 10 );
 
@@ -1376,7 +1376,7 @@ namespace Lumberjack
 
                 case( ItemType.Bacon ):
                 {
-                    if( item.State == ItemState.Idle )
+                    if( item.State == ItemState.NotHeld )
                     {
                         // Every stat item also increments the save's level counter.
                         hasRevive = true;
@@ -1388,7 +1388,7 @@ namespace Lumberjack
 
                 case( ItemType.Beer ):
                 {
-                    if( item.State == ItemState.Idle )
+                    if( item.State == ItemState.NotHeld )
                     {
                         // Each beer raises maximum health by 10 and refills to the new maximum.
                         // For example, the first beer gives 110.
@@ -1402,7 +1402,7 @@ namespace Lumberjack
 
                 case( ItemType.Syrup ):
                 {
-                    if( item.State == ItemState.Idle )
+                    if( item.State == ItemState.NotHeld )
                     {
                         // The boost is added to both the horizontal speed (85) and the vertical
                         // speed (65). For example, one syrup gives 95 and 75.

@@ -36,6 +36,11 @@ namespace Lumberjack
 
                             Globals.SaveGamesEnabled = false;
                             break;
+
+                        case "-autotest":
+
+                            AutoTester.Enabled = true;
+                            break;
                     }
                 }
 

@@ -224,7 +224,7 @@ namespace Lumberjack
             // Move towards the player if he's close enough.
             if( Vector2.Distance( Position, m_CurrentTarget ) < 400 && m_CurrentState != EnemyState.Running )
             {
-                Vector2 distance = m_CurrentTarget - m_World;
+                Vector2 distance = m_CurrentTarget - m_Position;
                 distance.Normalize();
                 // Adds up to 550 px/s of velocity per second towards the target on each axis. At
                 // 60 fps that is about 9.2 px/s per frame.

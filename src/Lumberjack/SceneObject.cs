@@ -12,7 +12,7 @@ namespace Lumberjack
     /// XmlInclude lets XmlSerializer read and write Boulder and Glowies instances through
     /// SceneObject references. XmlIgnore members are runtime state and are not saved.
     /// </summary>
-    [XmlInclude(typeof(Boulder)),XmlInclude(typeof(Lumberjack.Glowies))]
+    [XmlInclude(typeof(Boulder)),XmlInclude(typeof(Glowies))]
     public class SceneObject
     {
         //Used for initialization

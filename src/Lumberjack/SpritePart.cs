@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 using System.Xml.Serialization;
 
 
@@ -141,7 +140,7 @@ namespace Lumberjack
         private bool m_Sequential;
         private int m_SequenceCounter;
 
-        public Emitter(String[] textureNames, bool sequential, int frameWidth, int frameHeight, bool collideGround)
+        public Emitter(String[] textureNames, bool sequential, int frameWidth, int frameHeight, bool collideGround = false)
             : base(string.Empty)
         {
             m_Sequential = sequential;
@@ -310,7 +309,7 @@ namespace Lumberjack
         /// If a type with the same name already exists, it is either replaced or kept unchanged. A
         /// replaced type is added again at the end of the list.
         /// </summary>
-        public void NewType(String name, int[] frames, bool replace)
+        public void NewType(String name, int[] frames, bool replace = false)
         {
             for (int i = 0; i < m_ParticleTypes.Count; ++i)
             {
@@ -334,7 +333,7 @@ namespace Lumberjack
             m_ParticleTypes.Add(newT);
         }
 
-        public void Emit(string name, bool trail)
+        public void Emit(string name, bool trail = false)
         {
             // 250 is a global cap on live particles across all emitters. Once it is exceeded, Emit
             // does nothing at all.

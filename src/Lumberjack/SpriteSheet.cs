@@ -187,7 +187,7 @@ namespace Lumberjack
         /// An existing name is kept unless overwrite is set; in that case the old entry is removed
         /// and the new one appended at the end.
         /// </summary>
-        public void AddAnimation(string name, int[] frames, int framesPerSecond, OnFinishAnimation finishAction, bool overwrite)
+        public void AddAnimation(string name, int[] frames, int framesPerSecond, OnFinishAnimation finishAction, bool overwrite = false)
         {
             Animation addMe = new Animation(name, frames, framesPerSecond, finishAction);
 
