@@ -67,10 +67,7 @@ namespace GameStateManagement
                     selectedEntry = entryUnderMouse;
             }
 
-            if (menuEntries.Count == 0)
-                return;
-
-            if (input.IsMenuUp(ControllingPlayer))
+            if (input.IsMenuUp(ControllingPlayer) && menuEntries.Count > 0)
             {
                 selectedEntry--;
 
@@ -78,7 +75,7 @@ namespace GameStateManagement
                     selectedEntry = menuEntries.Count - 1;
             }
 
-            if (input.IsMenuDown(ControllingPlayer))
+            if (input.IsMenuDown(ControllingPlayer) && menuEntries.Count > 0)
             {
                 selectedEntry++;
 

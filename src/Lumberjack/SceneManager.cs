@@ -48,14 +48,20 @@ namespace Lumberjack
         }
 
         /// <summary>
-        /// Also called again by Clear, so each call makes a new camera, adds another bloom
-        /// component to the game's components and a new content manager.
+        /// Also called again by Clear, so each call makes a new camera, replaces the bloom
+        /// component among the game's components and makes a new content manager.
         /// </summary>
         public bool Init()
         {
             m_Initialized = true;
             m_SceneCamera = new Camera(Globals.SCREEN_WIDTH, Globals.SCREEN_HEIGHT);
 
+            // The old component would otherwise keep drawing its stale scene every frame.
+            if (m_BloomComponent != null)
+            {
+                m_Game.Components.Remove(m_BloomComponent);
+                m_BloomComponent.Dispose();
+            }
             m_BloomComponent = new BloomComponent(m_Game);
             // Picks the seventh entry of the bloom preset table.
             m_BloomComponent.Settings = BloomPostprocess.BloomSettings.PresetSettings[6];

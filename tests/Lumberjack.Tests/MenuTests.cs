@@ -1,0 +1,85 @@
+using System.Linq;
+using GameStateManagement;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace Lumberjack.Tests
+{
+    [Collection("Game")]
+    public class MenuTests
+    {
+        readonly GameFixture game;
+
+        public MenuTests(GameFixture game)
+        {
+            this.game = game;
+        }
+
+        [Fact]
+        public void TrialMainMenuOffersTheUnlockFirstAndSelectsNewGame()
+        {
+            GameScreen menu = game.ResetToMainMenu();
+
+            Assert.True(Globals.TRIAL);
+            Assert.Equal(new[] { "Unlock full game", "New Game", "Options", "About", "Exit" }, GameFixture.EntryTexts(menu));
+
+            // Up lands on the unlock entry; choosing it buys nothing.
+            game.Press(Keys.Up);
+            game.Press(Keys.Enter);
+            game.Frames(2);
+            Assert.True(Guide.IsTrialMode);
+            Assert.True(Globals.TRIAL);
+            Assert.Same(menu, game.Top);
+        }
+
+        [Fact]
+        public void OptionsAndAboutOpenOverTheMainMenuAndEscapeComesBack()
+        {
+            GameScreen menu = game.ResetToMainMenu();
+
+            game.Press(Keys.Down);
+            game.Press(Keys.Enter);
+            Assert.IsType<OptionsMenuScreen>(game.Top);
+            game.FramesUntil(() => game.Top.ScreenState == ScreenState.Active);
+            game.Press(Keys.Escape);
+            game.FramesUntil(() => game.Top == menu);
+
+            game.Press(Keys.Down);
+            game.Press(Keys.Enter);
+            Assert.IsType<AboutScreen>(game.Top);
+            game.FramesUntil(() => game.Top.ScreenState == ScreenState.Active);
+            game.Press(Keys.Escape);
+            game.FramesUntil(() => game.Top == menu);
+            Assert.Single(game.Screens.GetScreens());
+        }
+
+        [Fact]
+        public void ExitAsksAndInTheTrialGoesThroughTheSellScreen()
+        {
+            game.ResetToMainMenu();
+
+            game.Press(Keys.Escape);
+            MessageBoxScreen box = Assert.IsType<MessageBoxScreen>(game.Top);
+            Assert.True(box.IsPopup);
+
+            // The popup leaves the menu below it on.
+            game.Frames(5);
+            Assert.Equal(ScreenState.Active, game.Screens.GetScreens()[0].ScreenState);
+
+            Accept(box);
+            game.FramesUntil(() => game.Top is SellScreen);
+            Assert.Equal(new[] { "Unlock full game", "Exit" }, GameFixture.EntryTexts(game.Top));
+        }
+
+        /// <summary>
+        /// Raises the box's Accepted event, as a click on Yes does.
+        /// </summary>
+        static void Accept(MessageBoxScreen box)
+        {
+            var field = typeof(MessageBoxScreen).GetField("Accepted", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            var handler = (System.EventHandler<PlayerIndexEventArgs>)field.GetValue(box);
+            handler(box, new PlayerIndexEventArgs(Microsoft.Xna.Framework.PlayerIndex.One));
+        }
+    }
+}
