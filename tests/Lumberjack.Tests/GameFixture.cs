@@ -47,7 +47,7 @@ namespace Lumberjack.Tests
         /// <summary>
         /// Runs frames until the condition holds, failing after the given number of frames.
         /// </summary>
-        public void FramesUntil(Func<bool> condition, int limit = 600)
+        public void FramesUntil(Func<bool> condition, int limit = 300)
         {
             for (int i = 0; i < limit && !condition(); i++)
                 Game.RunOneFrame();

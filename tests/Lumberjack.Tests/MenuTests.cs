@@ -75,7 +75,7 @@ namespace Lumberjack.Tests
         /// <summary>
         /// Raises the box's Accepted event, as a click on Yes does.
         /// </summary>
-        static void Accept(MessageBoxScreen box)
+        internal static void Accept(MessageBoxScreen box)
         {
             var field = typeof(MessageBoxScreen).GetField("Accepted", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             var handler = (System.EventHandler<PlayerIndexEventArgs>)field.GetValue(box);

@@ -1,0 +1,184 @@
+using System;
+using System.Linq;
+using GameStateManagement;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace Lumberjack.Tests
+{
+    [Collection("Game")]
+    public class GameplayTests : IDisposable
+    {
+        readonly GameFixture game;
+
+        public GameplayTests(GameFixture game)
+        {
+            this.game = game;
+        }
+
+        public void Dispose()
+        {
+            AutoTester.Enabled = false;
+            Guide.MarkBoughtForTest(false);
+            game.ResetToMainMenu();
+        }
+
+        Player Player
+        {
+            get { return game.Screens.SceneManager.SceneObjects.OfType<Player>().First(); }
+        }
+
+        GameplayScreen StartLevel(int level)
+        {
+            foreach (GameScreen screen in game.Screens.GetScreens())
+                game.Screens.RemoveScreen(screen);
+            Globals.CurrentSave.level = level;
+            GameplayScreen gameplay = new GameplayScreen();
+            game.Screens.AddScreen(gameplay, PlayerIndex.One);
+            game.FramesUntil(() => gameplay.ScreenState == ScreenState.Active);
+            return gameplay;
+        }
+
+        [Fact]
+        public void NewGameRunsTheIntroStoryThenTheFirstLevel()
+        {
+            game.ResetToMainMenu();
+            Globals.CurrentSave.level = 0;
+            game.Press(Keys.Enter);
+            game.FramesUntil(() => game.Top is StoryScreen);
+            Assert.Contains(game.Screens.GetScreens(), s => s is GameplayScreen);
+
+            // A right click skips the rest of the story.
+            InputState input = new InputState();
+            input.CurrentMouseState = new MouseState(0, 0, 0, ButtonState.Released, ButtonState.Released, ButtonState.Pressed, ButtonState.Released, ButtonState.Released);
+            game.Top.HandleInput(input, new GameTime());
+            game.FramesUntil(() => game.Top is GameplayScreen && game.Top.ScreenState == ScreenState.Active);
+
+            Assert.Equal(0, Globals.CurrentSave.level);
+            Assert.False(Player.HasAxe);
+        }
+
+        [Fact]
+        public void PassingTheLevelEndShowsTheSummaryThenTheNextLevelAndSavesIt()
+        {
+            StartLevel(0);
+            Level level;
+            Globals.LoadLevel("level_01_demo.xml", out level);
+            Stats.SetStat("Kills", 3);
+
+            Player.Position = new Vector2(level.LevelEnd + 10, Player.Position.Y);
+            game.FramesUntil(() => game.Top is BetweenLevelsScreen);
+            BetweenLevelsScreen summary = (BetweenLevelsScreen)game.Top;
+            Assert.Equal(3, summary.Kills);
+            Assert.Equal(1, summary.LevelNumber);
+
+            // The next level loads behind the summary once it has faded in.
+            game.FramesUntil(() => Globals.CurrentSave.level == 1);
+            game.Press(Keys.Space);
+            game.FramesUntil(() => game.Top is GameplayScreen);
+            Assert.True(Player.Position.X < level.LevelEnd);
+        }
+
+        [Fact]
+        public void AfterTheFourthDemoLevelTheTrialEndsAtTheSellScreen()
+        {
+            game.ResetToMainMenu();
+            BetweenLevelsScreen summary = new BetweenLevelsScreen(new System.Collections.Generic.List<PlayerIndex> { PlayerIndex.One });
+            summary.LevelNumber = 4;
+            game.Screens.AddScreen(summary, PlayerIndex.One);
+            game.Frames(90);
+
+            game.Press(Keys.Space);
+            game.FramesUntil(() => game.Top is SellScreen);
+        }
+
+        [Fact]
+        public void ADeadPlayerThrowsTheWeaponAndSpaceRestartsTheLevel()
+        {
+            StartLevel(0);
+            Player dead = Player;
+            dead.Damage(1000);
+
+            // Stepped at 60 updates a second, so the whole flight can be followed.
+            GameTime step = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1 / 60.0));
+            dead.Update(step);
+            Assert.Equal(PlayerState.Dead, dead.CurrentState);
+            FlyingWeapon axe = dead.m_SpriteParts.OfType<FlyingWeapon>().Single();
+            float highest = 0;
+            for (int i = 0; i < 90; i++)
+            {
+                dead.Update(step);
+                highest = Math.Min(highest, axe.m_Offset.Y);
+            }
+            Assert.True(highest < -250, "thrown up");
+            Assert.Equal(0, axe.m_Offset.Y);
+            dead.Update(step);
+            Assert.Equal(0, axe.m_Offset.Y);
+            game.Frames(1);
+
+            game.Press(Keys.Space);
+            game.Frames(1);
+            Assert.NotSame(dead, Player);
+            Assert.NotEqual(PlayerState.Dead, Player.CurrentState);
+        }
+
+        [Fact]
+        public void EscapePausesAndQuitGoesBackToTheMainMenu()
+        {
+            StartLevel(0);
+
+            game.Press(Keys.Escape);
+            PauseMenuScreen pause = Assert.IsType<PauseMenuScreen>(game.Top);
+            Assert.Equal(new[] { "UNLOCK FULL GAME", "RESUME", "OPTIONS", "QUIT" }, GameFixture.EntryTexts(pause));
+            game.Press(Keys.Enter);
+            game.FramesUntil(() => game.Top is GameplayScreen);
+
+            game.Press(Keys.Escape);
+            game.Press(Keys.Down);
+            game.Press(Keys.Down);
+            game.Press(Keys.Enter);
+            MessageBoxScreen box = Assert.IsType<MessageBoxScreen>(game.Top);
+            MenuTests.Accept(box);
+            game.FramesUntil(() => game.Top is MainMenuScreen);
+        }
+
+        [Fact]
+        public void StartOnAnotherPadJoinsASignedInPlayerAndBackLeaves()
+        {
+            StartLevel(0);
+            InputState pad = new InputState();
+
+            for (int press = 0; press < 3 && game.Screens.SceneManager.SceneObjects.OfType<Player>().Count() < 2; press++)
+            {
+                pad.LastGamePadStates[1] = new GamePadState();
+                pad.CurrentGamePadStates[1] = new GamePadState(new GamePadThumbSticks(), new GamePadTriggers(), new GamePadButtons(Buttons.Start), new GamePadDPad());
+                game.Top.HandleInput(pad, new GameTime());
+            }
+            Assert.Contains(Gamer.SignedInGamers, g => g.PlayerIndex == PlayerIndex.Two);
+            Assert.Contains(game.Screens.SceneManager.SceneObjects.OfType<Player>(), p => p.PlayerIndex == PlayerIndex.Two);
+
+            pad.LastGamePadStates[1] = new GamePadState();
+            pad.CurrentGamePadStates[1] = new GamePadState(new GamePadThumbSticks(), new GamePadTriggers(), new GamePadButtons(Buttons.Back), new GamePadDPad());
+            game.Top.HandleInput(pad, new GameTime());
+            game.Frames(2);
+            Assert.DoesNotContain(game.Screens.SceneManager.SceneObjects.OfType<Player>(), p => p.PlayerIndex == PlayerIndex.Two);
+        }
+
+        [Fact]
+        public void TheAutoTesterWalksRightArmedAndUnhurt()
+        {
+            AutoTester.Enabled = true;
+            StartLevel(0);
+            float start = Player.Position.X;
+            Player.Damage(50);
+
+            game.Frames(20);
+
+            Assert.True(Player.HasAxe);
+            Assert.True(Player.Position.X > start + 20);
+            Assert.True(Player.Health >= 100);
+        }
+    }
+}
