@@ -55,5 +55,16 @@ namespace Lumberjack.Tests
                 played.Stop(AudioStopOptions.Immediate);
             }
         }
+
+        [Fact]
+        public void TheMusicVolumeFromTheOptionsReachesTheMusicCategory()
+        {
+            Globals.MUSIC_VOLUME = 0.4f;
+            Run(0.1f);
+
+            object music = typeof(Audio).GetField("musicCategory", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            float[] volume = (float[])music.GetType().GetField("_volume", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(music);
+            Assert.Equal(0.4f, volume[0]);
+        }
     }
 }

@@ -180,5 +180,40 @@ namespace Lumberjack.Tests
             Assert.True(Player.Position.X > start + 20);
             Assert.True(Player.Health >= 100);
         }
+
+        [Fact]
+        public void TheBossLevelRunsItsWavesToTheStagAndEndsInTheOutro()
+        {
+            Guide.MarkBoughtForTest(true);
+            game.Frames(1);
+            GameplayScreen boss = StartLevel(19);
+            Level level;
+            Globals.LoadLevel("level_20.xml", out level);
+
+            Player.Position = new Vector2(2900, Player.Position.Y);
+            game.Frames(2);
+            Assert.All(game.Screens.SceneManager.SceneObjects.OfType<Boulder>(), b => Assert.True(b.Triggered));
+
+            // Each wave comes once the one before is down; the stag joins after the sixth.
+            Stag stag = game.Screens.SceneManager.SceneObjects.OfType<Stag>().Single();
+            int waves = 0;
+            for (int i = 0; i < 400 && !stag.Triggered; i++)
+            {
+                var enemies = game.Screens.SceneManager.SceneObjects.OfType<Enemy>().Where(e => !(e is Stag) && e.CurrentState != EnemyState.Dying).ToList();
+                if (enemies.Count > 0)
+                    waves++;
+                foreach (Enemy enemy in enemies)
+                    enemy.Damage(10000);
+                game.Frames(1);
+            }
+            Assert.True(stag.Triggered);
+            Assert.True(waves >= 6);
+
+            stag.Damage(100000);
+            game.Frames(2);
+            Player.Position = new Vector2(level.LevelEnd + 10, Player.Position.Y);
+            game.FramesUntil(() => game.Top is StoryScreen);
+            Assert.IsType<MainMenuScreen>(game.Screens.GetScreens()[0]);
+        }
     }
 }

@@ -128,5 +128,22 @@ namespace Lumberjack.Tests
             Assert.False(Globals.SaveGame(new SaveGameData()));
             Assert.False(File.Exists(saveFile));
         }
+
+        [Fact]
+        public void ASavedLevelShowsContinueWhichLoadsIt()
+        {
+            Buy();
+            Assert.True(Globals.SaveGame(new SaveGameData { level = 2 }));
+            Globals.CurrentSave = null;
+
+            GameScreen menu = game.ResetToMainMenu();
+            game.FramesUntil(() => GameFixture.EntryTexts(menu)[0] == "Continue");
+            Assert.DoesNotContain("Unlock full game", GameFixture.EntryTexts(menu));
+
+            game.Press(Keys.Enter);
+            game.FramesUntil(() => game.Top is GameplayScreen);
+            Level level = (Level)typeof(GameplayScreen).GetField("m_Level", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(game.Top);
+            Assert.Equal(2, level.LevelNumber);
+        }
     }
 }
