@@ -215,5 +215,25 @@ namespace Lumberjack.Tests
             game.FramesUntil(() => game.Top is StoryScreen);
             Assert.IsType<MainMenuScreen>(game.Screens.GetScreens()[0]);
         }
+
+        [Fact]
+        public void TheAxeIsPickedUpAndItsSwingsHurtAnEnemy()
+        {
+            StartLevel(0);
+            Item axe = game.Screens.SceneManager.SceneObjects.OfType<Axe>().Single();
+            Player.Position = axe.Position;
+            game.FramesUntil(() => Player.HasAxe, 30);
+
+            Raccoon raccoon = game.Screens.SceneManager.SceneObjects.OfType<Raccoon>().First();
+            float health = raccoon.Health;
+            for (int swing = 0; swing < 10 && raccoon.Health == health; swing++)
+            {
+                // Off the raccoon's line by a little: a centre right on the attack line is no hit.
+                Player.Position = raccoon.Position - new Vector2(90, 10);
+                game.Press(Keys.Z);
+                game.Frames(3);
+            }
+            Assert.True(raccoon.Health < health);
+        }
     }
 }
