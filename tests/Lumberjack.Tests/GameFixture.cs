@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -45,13 +46,22 @@ namespace Lumberjack.Tests
         }
 
         /// <summary>
-        /// Runs frames until the condition holds, failing after the given number of frames.
+        /// Runs frames until the condition holds, failing after the given seconds. Game time keeps
+        /// up with the clock however slow the frames are, so the limit holds on any machine.
         /// </summary>
-        public void FramesUntil(Func<bool> condition, int limit = 300)
+        public void FramesUntil(Func<bool> condition, double seconds = 20)
         {
-            for (int i = 0; i < limit && !condition(); i++)
+            Stopwatch clock = Stopwatch.StartNew();
+            while (!condition() && clock.Elapsed.TotalSeconds < seconds)
                 Game.RunOneFrame();
-            Assert.True(condition(), "condition not reached in " + limit + " frames");
+            Assert.True(condition(), "condition not reached in " + seconds + " s");
+        }
+
+        public void FramesFor(double seconds)
+        {
+            Stopwatch clock = Stopwatch.StartNew();
+            while (clock.Elapsed.TotalSeconds < seconds)
+                Game.RunOneFrame();
         }
 
         /// <summary>

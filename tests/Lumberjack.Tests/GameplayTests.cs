@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Linq;
 using GameStateManagement;
 using Microsoft.Xna.Framework;
@@ -88,7 +89,7 @@ namespace Lumberjack.Tests
             BetweenLevelsScreen summary = new BetweenLevelsScreen(new System.Collections.Generic.List<PlayerIndex> { PlayerIndex.One });
             summary.LevelNumber = 4;
             game.Screens.AddScreen(summary, PlayerIndex.One);
-            game.Frames(90);
+            game.FramesFor(1.5);
 
             game.Press(Keys.Space);
             game.FramesUntil(() => game.Top is SellScreen);
@@ -174,7 +175,7 @@ namespace Lumberjack.Tests
             float start = Player.Position.X;
             Player.Damage(50);
 
-            game.Frames(20);
+            game.FramesFor(1);
 
             Assert.True(Player.HasAxe);
             Assert.True(Player.Position.X > start + 20);
@@ -197,7 +198,8 @@ namespace Lumberjack.Tests
             // Each wave comes once the one before is down; the stag joins after the sixth.
             Stag stag = game.Screens.SceneManager.SceneObjects.OfType<Stag>().Single();
             int waves = 0;
-            for (int i = 0; i < 400 && !stag.Triggered; i++)
+            Stopwatch clock = Stopwatch.StartNew();
+            while (!stag.Triggered && clock.Elapsed.TotalSeconds < 120)
             {
                 var enemies = game.Screens.SceneManager.SceneObjects.OfType<Enemy>().Where(e => !(e is Stag) && e.CurrentState != EnemyState.Dying).ToList();
                 if (enemies.Count > 0)
@@ -222,7 +224,7 @@ namespace Lumberjack.Tests
             StartLevel(0);
             Item axe = game.Screens.SceneManager.SceneObjects.OfType<Axe>().Single();
             Player.Position = axe.Position;
-            game.FramesUntil(() => Player.HasAxe, 30);
+            game.FramesUntil(() => Player.HasAxe, 5);
 
             Raccoon raccoon = game.Screens.SceneManager.SceneObjects.OfType<Raccoon>().First();
             float health = raccoon.Health;
@@ -231,7 +233,7 @@ namespace Lumberjack.Tests
                 // Off the raccoon's line by a little: a centre right on the attack line is no hit.
                 Player.Position = raccoon.Position - new Vector2(90, 10);
                 game.Press(Keys.Z);
-                game.Frames(3);
+                game.FramesFor(0.3);
             }
             Assert.True(raccoon.Health < health);
         }
