@@ -33,6 +33,15 @@ namespace GameStateManagement
             MenuEntries.Add(exitMenuEntry);
         }
 
+        /// <summary>
+        /// The level that led here is done with, so the scene behind the offer is emptied, as the
+        /// main menu does.
+        /// </summary>
+        public override void LoadContent()
+        {
+            ScreenManager.SceneManager.Clear();
+        }
+
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
             base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
