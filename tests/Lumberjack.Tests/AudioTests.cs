@@ -13,7 +13,7 @@ namespace Lumberjack.Tests
         {
         }
 
-        static Cue Theme(string name)
+        internal static Cue Theme(string name)
         {
             return (Cue)typeof(Audio).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         }

@@ -74,6 +74,8 @@ namespace Lumberjack.Tests
             BetweenLevelsScreen summary = (BetweenLevelsScreen)game.Top;
             Assert.Equal(3, summary.Kills);
             Assert.Equal(1, summary.LevelNumber);
+            game.FramesFor(1.2);
+            Assert.True(AudioTests.Theme("LevelClearMusic").IsPlaying);
 
             // The next level loads behind the summary once it has faded in.
             game.FramesUntil(() => Globals.CurrentSave.level == 1);
@@ -123,6 +125,13 @@ namespace Lumberjack.Tests
             game.Frames(1);
             Assert.NotSame(dead, Player);
             Assert.NotEqual(PlayerState.Dead, Player.CurrentState);
+
+            // A chainsaw in hand is what flies instead.
+            dead = Player;
+            dead.HasChainsaw = true;
+            dead.Damage(1000);
+            dead.Update(step);
+            Assert.Equal("Objects/get_chainsaw", dead.m_SpriteParts.OfType<FlyingWeapon>().Single().m_TextureName);
         }
 
         [Fact]
