@@ -9,10 +9,6 @@ namespace BloomPostprocess
         #region Fields
 
 
-        // Name of the preset, for display and debugging.
-        public readonly string Name;
-
-
         // Brightness (0 to 1) a pixel must exceed to contribute to the bloom.
         // Zero lets the whole scene glow; higher values keep only highlights.
         public readonly float BloomThreshold;
@@ -40,11 +36,10 @@ namespace BloomPostprocess
         /// <summary>
         /// Constructs a new bloom settings descriptor.
         /// </summary>
-        public BloomSettings(string name, float bloomThreshold, float blurAmount,
+        public BloomSettings(float bloomThreshold, float blurAmount,
                              float bloomIntensity, float baseIntensity,
                              float bloomSaturation, float baseSaturation)
         {
-            Name = name;
             BloomThreshold = bloomThreshold;
             BlurAmount = blurAmount;
             BloomIntensity = bloomIntensity;
@@ -60,14 +55,14 @@ namespace BloomPostprocess
         /// </summary>
         public static readonly BloomSettings[] PresetSettings =
         {
-            //                Name           Thresh  Blur Bloom  Base  BloomSat BaseSat
-            new BloomSettings("Default",     0.25f,  4,   1.25f, 1,    1,       1),
-            new BloomSettings("Soft",        0,      3,   1,     1,    1,       1),
-            new BloomSettings("Desaturated", 0.5f,   8,   2,     1,    0,       1),
-            new BloomSettings("Saturated",   0.25f,  4,   2,     1,    2,       0),
-            new BloomSettings("Blurry",      0,      2,   1,     0.1f, 1,       1),
-            new BloomSettings("Subtle",      0.5f,   2,   1,     1,    1,       1),
-            new BloomSettings("Glow",        0.45f,  2,   1,     1,    1.2f,    1),
+            //                Thresh  Blur Bloom  Base  BloomSat BaseSat
+            new BloomSettings(0.25f,  4,   1.25f, 1,    1,       1), // Default
+            new BloomSettings(0,      3,   1,     1,    1,       1), // Soft
+            new BloomSettings(0.5f,   8,   2,     1,    0,       1), // Desaturated
+            new BloomSettings(0.25f,  4,   2,     1,    2,       0), // Saturated
+            new BloomSettings(0,      2,   1,     0.1f, 1,       1), // Blurry
+            new BloomSettings(0.5f,   2,   1,     1,    1,       1), // Subtle
+            new BloomSettings(0.45f,  2,   1,     1,    1.2f,    1), // Glow
         };
     }
 }
