@@ -76,16 +76,23 @@ namespace Lumberjack.Tests
         }
 
         /// <summary>
+        /// Leaves the given screen alone on the stack, once it is on.
+        /// </summary>
+        public GameScreen ShowOnly(GameScreen shown)
+        {
+            foreach (GameScreen screen in Screens.GetScreens())
+                Screens.RemoveScreen(screen);
+            Screens.AddScreen(shown, PlayerIndex.One);
+            FramesUntil(() => shown.ScreenState == ScreenState.Active);
+            return shown;
+        }
+
+        /// <summary>
         /// Starts over from the main menu alone, as the game does at start.
         /// </summary>
         public GameScreen ResetToMainMenu()
         {
-            foreach (GameScreen screen in Screens.GetScreens())
-                Screens.RemoveScreen(screen);
-            MainMenuScreen menu = new MainMenuScreen();
-            Screens.AddScreen(menu, PlayerIndex.One);
-            FramesUntil(() => menu.ScreenState == ScreenState.Active);
-            return menu;
+            return ShowOnly(new MainMenuScreen());
         }
 
         public static List<string> EntryTexts(GameScreen menu)

@@ -33,13 +33,8 @@ namespace Lumberjack.Tests
 
         GameplayScreen StartLevel(int level)
         {
-            foreach (GameScreen screen in game.Screens.GetScreens())
-                game.Screens.RemoveScreen(screen);
             Globals.CurrentSave.level = level;
-            GameplayScreen gameplay = new GameplayScreen();
-            game.Screens.AddScreen(gameplay, PlayerIndex.One);
-            game.FramesUntil(() => gameplay.ScreenState == ScreenState.Active);
-            return gameplay;
+            return (GameplayScreen)game.ShowOnly(new GameplayScreen());
         }
 
         [Fact]
