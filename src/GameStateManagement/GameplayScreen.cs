@@ -783,6 +783,8 @@ namespace GameStateManagement
         {
             m_Colliders.Clear();
             m_WorldColliders.Clear();
+            m_TopLimits.Clear();
+            m_BottomLimits.Clear();
 
             for (int j = 0; j < ScreenManager.SceneManager.SceneObjects.Count; ++j)
             {
@@ -798,7 +800,7 @@ namespace GameStateManagement
             {
                 // Top limits are walked from the last point down to index 1, each joined to the
                 // point before it, so n points give n - 1 terrain lines. Index 0 is never added to
-                // m_TopLimits. Limits are only added, never cleared here.
+                // m_TopLimits.
                 for (int i = m_Level.TopLimits.Count - 1; i > 0; i--)
                 {
                     m_TopLimits.Add(m_Level.TopLimits[i]);
@@ -1190,7 +1192,8 @@ namespace GameStateManagement
                 if (m_Players[i].Position.X >= m_LevelEnd)
                 {
                     m_Players[i].OnLevelEnd();
-                    playersAtEnd++;
+                    if (m_Players[i].CurrentState != PlayerState.Dead)
+                        playersAtEnd++;
                 }
             }
 

@@ -215,11 +215,11 @@ namespace GameStateManagement
 
                     // Draw
                     float distance = 4;
-                    spriteBatch.DrawString(font, text, position + new Vector2(-(distance), 0), Color.Red,
+                    spriteBatch.DrawString(font, text, position + new Vector2(-(distance), 0), Color.Red * screen.TransitionAlpha,
                         0, origin, scale, SpriteEffects.None, 0);
-                    spriteBatch.DrawString(font, text, position + new Vector2(0, 0), Color.Lime,
+                    spriteBatch.DrawString(font, text, position + new Vector2(0, 0), Color.Lime * screen.TransitionAlpha,
                         0, origin, scale, SpriteEffects.None, 0);
-                    spriteBatch.DrawString(font, text, position + new Vector2((distance), 0), Color.Blue,
+                    spriteBatch.DrawString(font, text, position + new Vector2((distance), 0), Color.Blue * screen.TransitionAlpha,
                         0, origin, scale, SpriteEffects.None, 0);
 
                     // Restart spritebatch to use default mode

@@ -97,6 +97,7 @@ namespace GameStateManagement
                     {
                         if (Accepted != null)
                             Accepted(this, new PlayerIndexEventArgs(PlayerIndex.One));
+                        ExitScreen();
                     }
                     else if (selectedEntry == 1)
                     {

@@ -235,10 +235,10 @@ namespace GameStateManagement
 				if( ( state.IsButtonDown( Buttons.Start ) && prev[i].IsButtonUp( Buttons.Start ) ) ||
 					( ( state.IsButtonDown( Buttons.A ) && prev[i].IsButtonUp( Buttons.A ) ) ) )
 				{
+					prev[i] = state;
 					return i;
 				}
 
-				// Only pads scanned without a press get their previous state stored this frame.
 				prev[i] = GamePad.GetState( (PlayerIndex)i );
 			}
 

@@ -140,7 +140,7 @@ namespace GameStateManagement
                 ScreenManager.SpriteBatch.Draw(ScreenManager.AButton, new Vector2(816.0f, 608.0f) + new Vector2(0.0f, offset), null, Color.White, 0, new Vector2(16, 16), 1.0f, SpriteEffects.None, 0);
                 ScreenManager.SpriteBatch.Draw(ScreenManager.BButton, new Vector2(1043.0f, 608.0f), null, Color.White, 0, new Vector2(16, 16), 1.0f, SpriteEffects.None, 0);
 
-                ScreenManager.SpriteBatch.DrawString(ScreenManager.Font, "continue", new Vector2(842.0f, 603.0f) + dropOffset + new Vector2(0.0f, offset * 0.5f), dropColor, 0, Vector2.Zero, 0.4f, SpriteEffects.None, 0);
+                ScreenManager.SpriteBatch.DrawString(ScreenManager.Font, "continue", new Vector2(842.0f, 603.0f) + dropOffset + new Vector2(0.0f, offset), dropColor, 0, Vector2.Zero, 0.4f, SpriteEffects.None, 0);
                 ScreenManager.SpriteBatch.DrawString(ScreenManager.Font, "continue", new Vector2(842.0f, 603.0f) + new Vector2(0.0f, offset), Color.White, 0, Vector2.Zero, 0.4f, SpriteEffects.None, 0);
                 ScreenManager.SpriteBatch.DrawString(ScreenManager.Font, "skip", new Vector2(1068.0f, 601.0f) + dropOffset, dropColor, 0, Vector2.Zero, 0.4f, SpriteEffects.None, 0);
                 ScreenManager.SpriteBatch.DrawString(ScreenManager.Font, "skip", new Vector2(1068.0f, 601.0f), Color.White, 0, Vector2.Zero, 0.4f, SpriteEffects.None, 0);
@@ -170,7 +170,7 @@ namespace GameStateManagement
             {
                 // Advancing resets the fade so the new panel crossfades in from zero over the old
                 // one.
-                m_CurrentPanel++;
+                m_CurrentPanel = Math.Min(m_CurrentPanel + 1, m_Panels.Count);
                 if (m_CurrentPanel >= m_Panels.Count)
                 {
                     ExitScreen();

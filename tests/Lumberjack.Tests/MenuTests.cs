@@ -72,6 +72,31 @@ namespace Lumberjack.Tests
             Assert.Equal(new[] { "Unlock full game", "Exit" }, GameFixture.EntryTexts(game.Top));
         }
 
+        [Fact]
+        public void AClickOnYesClosesTheBox()
+        {
+            game.ResetToMainMenu();
+            MessageBoxScreen box = new MessageBoxScreen("Sure?");
+            game.Screens.AddScreen(box, Microsoft.Xna.Framework.PlayerIndex.One);
+            game.FramesUntil(() => box.ScreenState == ScreenState.Active);
+
+            var entries = (System.Collections.Generic.List<MenuEntry>)typeof(MessageBoxScreen).GetField("menuEntries", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box);
+            InputState input = new InputState();
+            input.CurrentMouseState = new MouseState((int)entries[0].Position.X + 2, (int)entries[0].Position.Y, 0, ButtonState.Pressed, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+            box.HandleInput(input, new Microsoft.Xna.Framework.GameTime());
+            Assert.True(box.IsExiting);
+        }
+
+        [Fact]
+        public void AStoryWithNoPanelsEndsOnTheFirstClick()
+        {
+            StoryScreen story = (StoryScreen)game.ShowOnly(new StoryScreen(new System.Collections.Generic.List<StoryPanel>()));
+            InputState input = new InputState();
+            input.CurrentMouseState = new MouseState(0, 0, 0, ButtonState.Pressed, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+            story.HandleInput(input, new Microsoft.Xna.Framework.GameTime());
+            game.FramesUntil(() => !game.Screens.GetScreens().Contains(story));
+        }
+
         /// <summary>
         /// Raises the box's Accepted event, as a click on Yes does.
         /// </summary>
