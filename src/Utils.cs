@@ -126,6 +126,13 @@ class Utils
             i = lastSpace;
         }
 
+        // The last word still breaks at the last space that fits when it overflows the line.
+        if( lastSpace > lastLine && font.MeasureString( input.Substring( lastLine ) ).X * scale >= lineLength )
+        {
+            output += input.Substring( lastLine, lastSpace - lastLine ) + '\n';
+            lastLine = lastSpace;
+        }
+
         output += input.Substring( lastLine, input.Length - lastLine );
 
         return output;

@@ -68,6 +68,13 @@ namespace Lumberjack
             // TickState can fade out the old cue.
             if (m_DesiredState != m_CurrentState)
             {
+                // A theme still fading out from the change before would no longer be tracked, so
+                // its fade is ended now, which stops it.
+                if (m_CrossfadeOut > 0.0f && m_PreviousState != m_DesiredState)
+                {
+                    m_CrossfadeOut = 0.0f;
+                    TickState(m_CurrentState, new GameTime());
+                }
                 OnExitState(m_CurrentState);
                 m_PreviousState = m_CurrentState;
                 OnEnterState(m_DesiredState);

@@ -87,6 +87,7 @@ namespace Lumberjack
 
             if (!m_Initialized || !m_Visible)
             {
+                this.Position = oldPos;
                 return;
             }
 

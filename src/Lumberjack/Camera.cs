@@ -271,9 +271,9 @@ namespace Lumberjack
             Matrix transform = Matrix.Invert(m_ViewMatrix);
 
             if(m_xParallax)
-            transform.M12 *= depth;
+            transform.M41 *= depth;
             if(m_yParallax)
-            transform.M13 *= depth;
+            transform.M42 *= depth;
             
 
             v = Vector2.Transform(v, transform);

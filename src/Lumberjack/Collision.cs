@@ -258,16 +258,16 @@ namespace Lumberjack
                 // Penetration depth, e.g. radii 5 and 3 at distance 6 give 2.
                 circleCircleResponse.Magnitude = radiiSum - distance;
                 circleCircleResponse.Direction = direction;
+                circleCircleResponse.ColliderIDA = c1.ColliderID;
+                circleCircleResponse.ColliderIDB = c2.ColliderID;
+                circleCircleResponse.GroupIDA = c1.GroupID;
+                circleCircleResponse.GroupIDB = c2.GroupID;
 
-                // Coincident centres cannot be normalized, so Direction stays zero and IDs and
-                // groups stay unset while ValidCollision remains true.
+                // Coincident centres cannot be normalized, so Direction stays zero while
+                // ValidCollision remains true.
                 if (direction.X != 0 || direction.Y != 0)
                 {
                     circleCircleResponse.Direction.Normalize();
-                    circleCircleResponse.ColliderIDA = c1.ColliderID;
-                    circleCircleResponse.ColliderIDB = c2.ColliderID;
-                    circleCircleResponse.GroupIDA = c1.GroupID;
-                    circleCircleResponse.GroupIDB = c2.GroupID;
                 }
                 else
                 {

@@ -373,7 +373,7 @@ namespace Lumberjack
             if (m_Health <= 0f)
             {
                 m_Health = 0f;
-                if (m_CurrentState != EnemyState.Dying) // only if it wasn't already marked to die
+                if (m_CurrentState != EnemyState.Dying && m_DesiredState != EnemyState.Dying) // only if it wasn't already marked to die
                 {
                     Stats.IncrementStat("Kills", 1);
                 }

@@ -217,10 +217,11 @@ namespace Lumberjack
 
 
                     XmlSerializer serializer = new XmlSerializer(typeof(Level));
-                    Stream stream = TitleContainer.OpenStream(filename);
-                    holder = (Level)serializer.Deserialize(stream);
-                    level = holder;
-                    stream.Close();
+                    using (Stream stream = TitleContainer.OpenStream(filename))
+                    {
+                        holder = (Level)serializer.Deserialize(stream);
+                        level = holder;
+                    }
 
                 return true;
             }
@@ -243,10 +244,11 @@ namespace Lumberjack
                 string filename = basename + levelname;
 
 
-                    Stream stream = new FileStream(filename, FileMode.Create);
-                    XmlSerializer serializer = new XmlSerializer(typeof(Level));
-                    serializer.Serialize(stream, level);
-                    stream.Close();
+                    using (Stream stream = new FileStream(filename, FileMode.Create))
+                    {
+                        XmlSerializer serializer = new XmlSerializer(typeof(Level));
+                        serializer.Serialize(stream, level);
+                    }
 
                 return true;
             }

@@ -322,8 +322,8 @@ namespace Lumberjack
 	            if ( m_HasRevive[2] ) 
 	            {
 	                string revive = "+1";
-		            spriteBatch.DrawString ( m_HUDFont, revive, m_Inset * new Vector2(1,-1) + resolution * new Vector2(0,1) + new Vector2(220, -22), Color.Black, 0, m_HUDFont.MeasureString(revive) * 0.5f, 1, SpriteEffects.None, 0 );
-		            spriteBatch.DrawString ( m_HUDFont, revive, m_Inset * new Vector2(1,-1) + resolution * new Vector2(0,1) + new Vector2(220, -20), Color.White, 0, m_HUDFont.MeasureString(revive) * 0.5f, 1, SpriteEffects.None, 0 );
+		            spriteBatch.DrawString ( m_HUDFont, revive, m_Inset * new Vector2(1,-1) + resolution * new Vector2(0,1) + new Vector2(220, -20), Color.Black, 0, m_HUDFont.MeasureString(revive) * 0.5f, 1, SpriteEffects.None, 0 );
+		            spriteBatch.DrawString ( m_HUDFont, revive, m_Inset * new Vector2(1,-1) + resolution * new Vector2(0,1) + new Vector2(220, -22), Color.White, 0, m_HUDFont.MeasureString(revive) * 0.5f, 1, SpriteEffects.None, 0 );
 	            }
 	
 	            if ( m_WeaponStates[2] == WeaponState.Axe ) 
@@ -366,8 +366,8 @@ namespace Lumberjack
 	            if ( m_HasRevive[3] ) 
 	            {
 	                string revive = "+1";
-		            spriteBatch.DrawString ( m_HUDFont, revive, m_Inset * -1 + resolution + new Vector2(-220, -22), Color.Black, 0, m_HUDFont.MeasureString(revive) * 0.5f, 1, SpriteEffects.None, 0 );
-		            spriteBatch.DrawString ( m_HUDFont, revive, m_Inset * -1 + resolution + new Vector2(-220, -20), Color.White, 0, m_HUDFont.MeasureString(revive) * 0.5f, 1, SpriteEffects.None, 0 );
+		            spriteBatch.DrawString ( m_HUDFont, revive, m_Inset * -1 + resolution + new Vector2(-220, -20), Color.Black, 0, m_HUDFont.MeasureString(revive) * 0.5f, 1, SpriteEffects.None, 0 );
+		            spriteBatch.DrawString ( m_HUDFont, revive, m_Inset * -1 + resolution + new Vector2(-220, -22), Color.White, 0, m_HUDFont.MeasureString(revive) * 0.5f, 1, SpriteEffects.None, 0 );
 	            }
 	
 	            if ( m_WeaponStates[3] == WeaponState.Axe ) 
@@ -415,8 +415,8 @@ namespace Lumberjack
             int change = m_CurrentHealth[index] - health;
             m_CurrentHealth[index]  = health;
             // Accumulates, so hits landing during the hold merge into one longer trail. Healing
-            // shortens the trail.
-            m_DamageAmount[index] += change;
+            // shortens the trail, down to none.
+            m_DamageAmount[index] = MathHelper.Max(m_DamageAmount[index] + change, 0);
             // Each change restarts the full-length hold.
             m_DamageFadeTimer[index]    = m_DamageFadeTime;
         }

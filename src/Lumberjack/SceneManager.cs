@@ -94,8 +94,7 @@ namespace Lumberjack
             // effect on the next Update.
             m_BloomComponent.Visible = m_BloomEnabled;
 
-            // RemoveAt shifts later items down without stepping i back, so of two flagged objects
-            // in a row only the first goes this frame; the second goes on a later Update.
+            // RemoveAt shifts later items down, so i steps back to check the one moved into place.
             for (int i = 0; i < m_SceneObjects.Count; ++i)
             {
                 if (m_SceneObjects[i].ToBeRemoved)
@@ -107,6 +106,7 @@ namespace Lumberjack
                         m_SceneObjects[i].m_Colliders[j].ToBeRemoved = true;
                     }
                     m_SceneObjects.RemoveAt(i);
+                    --i;
                 }
             }
         }

@@ -159,8 +159,7 @@ namespace Lumberjack
         }
 
         /// <summary>
-        /// This parameterless constructor leaves the texture-name array and the texture list unset,
-        /// so Load and Draw need them assigned first.
+        /// This parameterless constructor starts with no particle textures.
         /// </summary>
         public Emitter()
             : base("") 
@@ -170,6 +169,8 @@ namespace Lumberjack
             m_ParticleTypes = new List<ParticleType>();
             m_Particles = new List<Particle>();
             m_Origin = new Vector2(0.0f, 0.0f);
+            m_ParticleTextureNames = new String[0];
+            m_ParticleTextures = new List<Texture2D>();
             m_Sequential = false;
             m_SequenceCounter = 0;
         }

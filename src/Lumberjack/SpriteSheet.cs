@@ -185,7 +185,8 @@ namespace Lumberjack
 
         /// <summary>
         /// An existing name is kept unless overwrite is set; in that case the old entry is removed
-        /// and the new one appended at the end.
+        /// and the new one appended at the end. The current animation stays current, and an
+        /// overwritten current one is followed to its new entry.
         /// </summary>
         public void AddAnimation(string name, int[] frames, int framesPerSecond, OnFinishAnimation finishAction, bool overwrite = false)
         {
@@ -198,6 +199,10 @@ namespace Lumberjack
                     if (overwrite)
                     {
                         m_Animations.RemoveAt(i);
+                        if (m_CurrentAnimation > i)
+                            m_CurrentAnimation--;
+                        else if (m_CurrentAnimation == i)
+                            m_CurrentAnimation = m_Animations.Count;
                         break;
                     }
                     return;

@@ -223,7 +223,7 @@ namespace Lumberjack
 
                         // The rush ends and the stag goes idle once the target direction changes
                         // sign on either axis, which means it has passed the target.
-                        if ((direction.X > 0 && prevDirection.X < 0) || (direction.Y > 0 && prevDirection.Y < 0))
+                        if (direction.X * prevDirection.X < 0 || direction.Y * prevDirection.Y < 0)
                         {
                             m_DesiredState = EnemyState.Idle;
                         }
@@ -325,7 +325,7 @@ namespace Lumberjack
             if (m_Health <= 0f)
             {
                 m_Health = 0f;
-                if (m_CurrentState != EnemyState.Dying) // only if it wasn't already marked to die
+                if (m_CurrentState != EnemyState.Dying && m_DesiredState != EnemyState.Dying) // only if it wasn't already marked to die
                 {
                     Stats.IncrementStat("Kills", 1);
                 }

@@ -59,6 +59,45 @@ namespace Lumberjack.Tests
         }
 
         [Fact]
+        public void SplitStringBreaksBeforeALastWordThatOverflows()
+        {
+            SpriteFont font = game.Screens.Font;
+            int width = (int)font.MeasureString("aa bb").X + 1;
+
+            Assert.Equal("aa bb\n cc", Utils.SplitString("aa bb cc", font, 1, width));
+            Assert.Equal("aa bb", Utils.SplitString("aa bb", font, 1, width));
+        }
+
+        [Fact]
+        public void ScreenToWorldOnAParallaxLayerMovesOnlyAlongTheParallaxAxis()
+        {
+            Camera camera = new Camera(1280, 720);
+            camera.XParallax = true;
+            camera.Update(new GameTime());
+
+            Vector2 flat = camera.ScreenToWorld(new Vector2(100, 100), 0);
+            Vector2 deep = camera.ScreenToWorld(new Vector2(100, 100), 1);
+            Assert.NotEqual(flat.X, deep.X);
+            Assert.Equal(flat.Y, deep.Y);
+        }
+
+        [Fact]
+        public void SpriteSheetsAndEmittersKeepTheirStateWhenRebuilt()
+        {
+            SpriteSheet sheet = new SpriteSheet("blank", 1, 1);
+            sheet.AddAnimation("idle", new[] { 0 }, 1, OnFinishAnimation.Loop);
+            sheet.AddAnimation("walk", new[] { 0 }, 1, OnFinishAnimation.Loop);
+            sheet.PlayAnimation("walk", true);
+            sheet.AddAnimation("idle", new[] { 0 }, 2, OnFinishAnimation.Loop, true);
+            Assert.Equal("walk", sheet.CurrentAnimation.Name);
+            sheet.AddAnimation("walk", new[] { 0 }, 2, OnFinishAnimation.Loop, true);
+            Assert.Equal("walk", sheet.CurrentAnimation.Name);
+
+            // An emitter as deserialization makes it has no particle textures yet still loads.
+            Assert.True(new Emitter().Load(game.Game.Content));
+        }
+
+        [Fact]
         public void ScreenCapWritesTheBackBufferToANewPngEachTime()
         {
             string folder = Path.Combine(AppContext.BaseDirectory, "screenshots");

@@ -72,8 +72,12 @@ namespace Lumberjack.Tests
             game.FramesFor(1.2);
             Assert.True(AudioTests.Theme("LevelClearMusic").IsPlaying);
 
-            // The next level loads behind the summary once it has faded in.
+            // The next level loads behind the summary once it has faded in, with its own limits.
             game.FramesUntil(() => Globals.CurrentSave.level == 1);
+            Level next;
+            Globals.LoadLevel("level_02_demo.xml", out next);
+            var limits = (System.Collections.Generic.List<Vector2>)typeof(GameplayScreen).GetField("m_BottomLimits", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(game.Screens.GetScreens().OfType<GameplayScreen>().Single());
+            Assert.Equal(next.BottomLimits.Take(next.BottomLimits.Count - 1), limits);
             game.Press(Keys.Space);
             game.FramesUntil(() => game.Top is GameplayScreen);
             Assert.True(Player.Position.X < level.LevelEnd);
@@ -220,6 +224,55 @@ namespace Lumberjack.Tests
             Player.Position = new Vector2(level.LevelEnd + 10, Player.Position.Y);
             game.FramesUntil(() => game.Top is StoryScreen);
             Assert.IsType<MainMenuScreen>(game.Screens.GetScreens()[0]);
+        }
+
+        [Fact]
+        public void AHiddenBreakableStaysPutWhileItShakes()
+        {
+            StartLevel(0);
+            Breakable breakable = game.Screens.SceneManager.SceneObjects.OfType<Breakable>().First();
+            Vector2 position = breakable.Position;
+            breakable.Hit(1);
+            breakable.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1 / 60.0)));
+            breakable.Visible = false;
+
+            breakable.Draw(new GameTime(), game.Screens.SpriteBatch);
+            breakable.Draw(new GameTime(), game.Screens.SpriteBatch);
+            Assert.Equal(position, breakable.Position);
+        }
+
+        class RushingStag : Stag
+        {
+            public EnemyState RushPast(Vector2 target)
+            {
+                Init();
+                SetTarget(target);
+                SetState(EnemyState.Attacking);
+                OnEnterState(EnemyState.Attacking);
+                GameTime step = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1 / 60.0));
+                Position = target - new Vector2(100, 0);
+                TickState(EnemyState.Attacking, step);
+                Position = target + new Vector2(100, 0);
+                TickState(EnemyState.Attacking, step);
+                return m_DesiredState;
+            }
+        }
+
+        [Fact]
+        public void TheStagsRushEndsOncePastItsTarget()
+        {
+            Assert.Equal(EnemyState.Idle, new RushingStag().RushPast(new Vector2(500, 400)));
+        }
+
+        [Fact]
+        public void CirclesOnTheSameCentreStillNameEachOther()
+        {
+            CircleCollider a = new CircleCollider { Center = new Vector2(10, 10), Radius = 5 };
+            CircleCollider sensor = new CircleCollider { Center = new Vector2(10, 10), Radius = 5, GroupID = CollisionGroup.SENSOR };
+
+            a.ApplyCollision(Collision.CheckCollision(a, sensor));
+            Assert.True(a.IsCollidingWith(sensor.ColliderID));
+            Assert.Equal(0, a.ResponseAccumulator.Magnitude);
         }
 
         [Fact]
