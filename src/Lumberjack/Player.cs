@@ -200,23 +200,23 @@ namespace Lumberjack
             m_VelocityLimit = collider.Radius * 0.5f;
 
             // Physical line collider.
-            var line_one = new LineCollider();
-            line_one.V1 = Position - new Vector2( 0, 36 );
-            line_one.V2 = Position - new Vector2( 0, 132 );
-            line_one.GroupID = CollisionGroup.SENSOR;
-            m_Colliders.Add( line_one );
+            var body_line = new LineCollider();
+            body_line.V1 = Position - new Vector2( 0, 36 );
+            body_line.V2 = Position - new Vector2( 0, 132 );
+            body_line.GroupID = CollisionGroup.SENSOR;
+            m_Colliders.Add( body_line );
 
             // Attack collider.
-            var line_three = new LineCollider();
-            line_three.GroupID = CollisionGroup.SENSOR;
+            var attack_line = new LineCollider();
+            attack_line.GroupID = CollisionGroup.SENSOR;
             // The attack line has no endpoints here. Update positions it every frame, and it is
             // only switched on during the hit frame of an attack.
-            line_three.Active = false;
+            attack_line.Active = false;
 
-            m_Colliders.Add( line_three );
+            m_Colliders.Add( attack_line );
 
             // Determine player color.
-            string player = "Player/red/";
+            string playerFolder = "Player/red/";
 
             // Orders 0 to 3 map to red, green, blue and yellow. Any other value keeps the red
             // default set above.
@@ -224,29 +224,29 @@ namespace Lumberjack
             {
                 case( 0 ):
                 {
-                    player = "Player/red/";
+                    playerFolder = "Player/red/";
                 } break;
 
                 case( 1 ):
                 {
-                    player = "Player/green/";
+                    playerFolder = "Player/green/";
                 } break;
 
                 case( 2 ):
                 {
-                    player = "Player/blue/";
+                    playerFolder = "Player/blue/";
                 } break;
 
                 case( 3 ):
                 {
-                    player = "Player/yellow/";
+                    playerFolder = "Player/yellow/";
                 } break;
             }
 
             // Sprite parts.
             m_SpriteSheets = new Dictionary<string, SpriteSheet>();
             
-            var idle = new SpriteSheet( "Actors/" + player + "base_idle_sheet", 384, 384 );
+            var idle = new SpriteSheet( "Actors/" + playerFolder + "base_idle_sheet", 384, 384 );
             idle.AddAnimation( "idle", new int[]{ 0, 1, 2, 3, 4, 5, 6, 7, 8, 9 }, 15, OnFinishAnimation.RewindLoop );
             idle.m_Origin = new Vector2( 192, 346 );
 
@@ -255,73 +255,73 @@ namespace Lumberjack
             // OnEnterState.
             m_SpriteParts.Add( idle );
 
-            var idle_axe = new SpriteSheet( "Actors/" + player + "axe_idle_sheet", 384, 384 );
+            var idle_axe = new SpriteSheet( "Actors/" + playerFolder + "axe_idle_sheet", 384, 384 );
             idle_axe.AddAnimation( "idle", new int[]{ 0, 1, 2, 3, 4, 5, 6, 7, 8, 9 }, 15, OnFinishAnimation.RewindLoop );
             idle_axe.m_Origin = new Vector2( 192, 346 );
 
             m_SpriteSheets.Add( "axeIdle", idle_axe );
 
-            var idle_chainsaw = new SpriteSheet( "Actors/" + player + "chainsaw_idle_sheet", 384, 384 );
+            var idle_chainsaw = new SpriteSheet( "Actors/" + playerFolder + "chainsaw_idle_sheet", 384, 384 );
             idle_chainsaw.AddAnimation( "idle", new int[]{ 0, 1, 2, 3, 4, 5, 6, 7, 8, 9 }, 15, OnFinishAnimation.RewindLoop );
             idle_chainsaw.m_Origin = new Vector2( 192, 346 );
 
             m_SpriteSheets.Add( "chainsawIdle", idle_chainsaw );
 
-            var run_chainsaw = new SpriteSheet( "Actors/" + player + "chainsaw_run_sheet", 384, 384 );
+            var run_chainsaw = new SpriteSheet( "Actors/" + playerFolder + "chainsaw_run_sheet", 384, 384 );
             run_chainsaw.AddAnimation( "run", new int[]{ 0, 1, 2, 3, 4, 5, 6, 7, 8, 9 }, 15, OnFinishAnimation.Loop );
             run_chainsaw.m_Origin = new Vector2( 192, 346 );
 
             m_SpriteSheets.Add( "chainsawRun", run_chainsaw );
 
-            var run = new SpriteSheet( "Actors/" + player + "base_run_sheet", 384, 384 );
+            var run = new SpriteSheet( "Actors/" + playerFolder + "base_run_sheet", 384, 384 );
             run.AddAnimation( "run", new int[]{ 0, 1, 2, 3, 4, 5, 6, 7, 8, 9 }, 15, OnFinishAnimation.Loop );
             run.m_Origin = new Vector2( 192, 346 );
 
             m_SpriteSheets.Add( "run", run );
 
-            var run_axe = new SpriteSheet( "Actors/" + player + "axe_run_sheet", 384, 384 );
+            var run_axe = new SpriteSheet( "Actors/" + playerFolder + "axe_run_sheet", 384, 384 );
             run_axe.AddAnimation( "run", new int[]{ 0, 1, 2, 3, 4, 5, 6, 7, 8, 9 }, 15, OnFinishAnimation.Loop );
             run_axe.m_Origin = new Vector2( 192, 346 );
 
             m_SpriteSheets.Add( "axeRun", run_axe );
 
-            var lightAxeAttack = new SpriteSheet( "Actors/" + player + "axe_atk_light1_sheet", 384, 384 );
+            var lightAxeAttack = new SpriteSheet( "Actors/" + playerFolder + "axe_atk_light1_sheet", 384, 384 );
             lightAxeAttack.AddAnimation( "lightAttack", new int[]{ 0, 1, 2 }, 15, OnFinishAnimation.Stop );
             lightAxeAttack.m_Origin = new Vector2( 192, 346 );
 
             m_SpriteSheets.Add( "axeLightAttack1", lightAxeAttack );
 
-            var lightAxeAttack2 = new SpriteSheet( "Actors/" + player + "axe_atk_light2_sheet", 384, 384 );
+            var lightAxeAttack2 = new SpriteSheet( "Actors/" + playerFolder + "axe_atk_light2_sheet", 384, 384 );
             lightAxeAttack2.AddAnimation( "lightAttack", new int[]{ 0, 1, 2 }, 15, OnFinishAnimation.Stop );
             lightAxeAttack2.m_Origin = new Vector2( 192, 346 );
 
             m_SpriteSheets.Add( "axeLightAttack2", lightAxeAttack2 );
 
-            var lightChainsawAttack = new SpriteSheet( "Actors/" + player + "chainsaw_atk_light1_sheet", 384, 384 );
+            var lightChainsawAttack = new SpriteSheet( "Actors/" + playerFolder + "chainsaw_atk_light1_sheet", 384, 384 );
             lightChainsawAttack.AddAnimation( "lightAttack", new int[]{ 0, 1, 2 }, 15, OnFinishAnimation.Stop );
             lightChainsawAttack.m_Origin = new Vector2( 192, 346 );
 
             m_SpriteSheets.Add( "chainsawLightAttack1", lightChainsawAttack );
 
-            var lightChainsawAttack2 = new SpriteSheet( "Actors/" + player + "chainsaw_atk_light2_sheet", 384, 384 );
+            var lightChainsawAttack2 = new SpriteSheet( "Actors/" + playerFolder + "chainsaw_atk_light2_sheet", 384, 384 );
             lightChainsawAttack2.AddAnimation( "lightAttack", new int[]{ 0, 1, 2 }, 15, OnFinishAnimation.Stop );
             lightChainsawAttack2.m_Origin = new Vector2( 192, 346 );
 
             m_SpriteSheets.Add( "chainsawLightAttack2", lightChainsawAttack2 );
 
-            var heavyAxeAttack = new SpriteSheet( "Actors/" + player + "axe_atk_heavy_sheet", 384, 384 );
+            var heavyAxeAttack = new SpriteSheet( "Actors/" + playerFolder + "axe_atk_heavy_sheet", 384, 384 );
             heavyAxeAttack.AddAnimation( "heavyAttack", new int[]{ 0, 1, 2, 3, 4, 5, 6, 7 }, 15, OnFinishAnimation.Stop );
             heavyAxeAttack.m_Origin = new Vector2( 192, 346 );
 
             m_SpriteSheets.Add( "axeHeavyAttack", heavyAxeAttack );
 
-            var heavyChainsawAttack = new SpriteSheet( "Actors/" + player + "chainsaw_atk_heavy_sheet", 384, 384 );
+            var heavyChainsawAttack = new SpriteSheet( "Actors/" + playerFolder + "chainsaw_atk_heavy_sheet", 384, 384 );
             heavyChainsawAttack.AddAnimation( "heavyAttack", new int[]{ 0, 1, 2, 3, 4, 5, 6, 7 }, 15, OnFinishAnimation.Stop );
             heavyChainsawAttack.m_Origin = new Vector2( 192, 346 );
 
             m_SpriteSheets.Add( "chainsawHeavyAttack", heavyChainsawAttack );
 
-            var axeGet = new SpriteSheet( "Actors/" + player + "axe_get_sheet", 384, 384 );
+            var axeGet = new SpriteSheet( "Actors/" + playerFolder + "axe_get_sheet", 384, 384 );
             // Frame 3 repeats 18 times so the weapon is held up before the animation plays back
             // down to frame 0.
             axeGet.AddAnimation( "pickupAxe", new int[]{ 0, 1, 2, 3, 3, 3, 3, 3, 3, 3, 3, 3, 3, 3, 3, 3, 3, 3, 3, 3, 3, 2, 1, 0 }, 15, OnFinishAnimation.Stop, true );
@@ -329,13 +329,13 @@ namespace Lumberjack
 
             m_SpriteSheets.Add( "pickupAxe", axeGet );
 
-            var chainsawGet = new SpriteSheet( "Actors/" + player + "chainsaw_get_sheet", 384, 384 );
+            var chainsawGet = new SpriteSheet( "Actors/" + playerFolder + "chainsaw_get_sheet", 384, 384 );
             chainsawGet.AddAnimation( "pickupChainsaw", new int[]{ 0, 1, 2, 3, 3, 3, 3, 3, 3, 3, 3, 3, 3, 3, 3, 3, 3, 3, 3, 3, 3, 2, 1, 0 }, 15, OnFinishAnimation.Stop, true );
             chainsawGet.m_Origin = new Vector2( 192, 346 );
 
             m_SpriteSheets.Add( "pickupChainsaw", chainsawGet );
 
-            var dying = new SpriteSheet( "Actors/" + player + "death_sheet", 384, 384 );
+            var dying = new SpriteSheet( "Actors/" + playerFolder + "death_sheet", 384, 384 );
             dying.AddAnimation( "dying", new int[]{ 0, 1, 2, 3, 4 }, 15, OnFinishAnimation.Stop );
             dying.m_Origin = new Vector2( 192, 346 );
 
@@ -738,7 +738,7 @@ namespace Lumberjack
         {
             // The facing must be read before Clear, because afterwards index 0 is no longer the
             // old sheet.
-            var playedDeathFlipState = m_SpriteParts[ 0 ].m_FlipX;
+            var wasFlipped = m_SpriteParts[ 0 ].m_FlipX;
 
             m_SpriteParts.Clear();
 
@@ -800,7 +800,7 @@ namespace Lumberjack
                             m_SpriteParts.Add( m_SpriteSheets[ "chainsawLightAttack2" ] );
                     }
 
-                    if( playedDeathFlipState == true )
+                    if( wasFlipped == true )
                     {
                         m_SpriteParts[ 0 ].m_FlipX = true;
                         m_SpriteParts[ 0 ].m_Origin = new Vector2( 192, 346 );
@@ -826,7 +826,7 @@ namespace Lumberjack
                         m_SpriteParts.Add( m_SpriteSheets[ "chainsawHeavyAttack" ] );
                     }
 
-                    if( playedDeathFlipState == true )
+                    if( wasFlipped == true )
                     {
                         m_SpriteParts[ 0 ].m_FlipX = true;
                         m_SpriteParts[ 0 ].m_Origin = new Vector2( 192, 346 );
@@ -961,11 +961,11 @@ namespace Lumberjack
 
                             Audio.PlaySound( "footstep_dirt" );
 
-                            var v1 = m_Velocity;
-                            v1.Normalize();
+                            var direction = m_Velocity;
+                            direction.Normalize();
                             // The angle points opposite to the movement, so dust puffs trail
                             // behind the feet.
-                            var angle = (float)Math.Atan2( -v1.Y, -v1.X );
+                            var angle = (float)Math.Atan2( -direction.Y, -direction.X );
 
                             m_FootstepEmitter.SetMotion( "puff", angle, 128, 0.5f, 0, 0.2f, 0, 0, 0.1f );
                             m_FootstepEmitter.Emit( "puff", false );
@@ -976,11 +976,11 @@ namespace Lumberjack
                         m_FootstepSoundPlayed = false;
                     }
 
-                    // This gives two shadow pulses per 10-frame run cycle. val ranges 0 to 0.5, so
+                    // This gives two shadow pulses per 10-frame run cycle. pulse ranges 0 to 0.5, so
                     // the scale is 0.75 to 1.25. For example, frame 1 gives sin(0.4π) ≈ 0.951 →
-                    // val ≈ 0.488 → scale ≈ 1.24.
-                    var val = 0.5f * ( (float)Math.Sin( 4 * MathHelper.Pi * ( ( m_SpriteParts[ 0 ] as SpriteSheet ).CurrentAnimation.CurrentFrameIndex / 10.0f ) ) + 1 ) / 2;
-                    m_SpriteParts[ 2 ].m_Scale = new Vector2( 0.75f + val );
+                    // pulse ≈ 0.488 → scale ≈ 1.24.
+                    var pulse = 0.5f * ( (float)Math.Sin( 4 * MathHelper.Pi * ( ( m_SpriteParts[ 0 ] as SpriteSheet ).CurrentAnimation.CurrentFrameIndex / 10.0f ) ) + 1 ) / 2;
+                    m_SpriteParts[ 2 ].m_Scale = new Vector2( 0.75f + pulse );
 
                 } break;
 
