@@ -47,11 +47,11 @@ namespace Lumberjack
 
             // This sheet is added first, so it is index 0 only until the first OnEnterState clears
             // the list.
-            SpriteSheet idle = new SpriteSheet("Actors/Barbarian", 224, 160);
-            idle.AddAnimation("temp", new int[] { 0 }, 1, OnFinishAnimation.Stop);
-            idle.m_Origin = new Vector2(112.0f, 160.0f);
-            m_SpriteSheets.Add("temp", idle);
-            m_SpriteParts.Add(idle);
+            SpriteSheet tempSheet = new SpriteSheet("Actors/Barbarian", 224, 160);
+            tempSheet.AddAnimation("temp", new int[] { 0 }, 1, OnFinishAnimation.Stop);
+            tempSheet.m_Origin = new Vector2(112.0f, 160.0f);
+            m_SpriteSheets.Add("temp", tempSheet);
+            m_SpriteParts.Add(tempSheet);
 
             SpriteSheet attack = new SpriteSheet("Actors/barbarian_attack_sheet", 448, 448);
             attack.AddAnimation("attack", 

@@ -49,26 +49,26 @@ namespace Lumberjack
             attackCollider.Active = false;
             m_Colliders.Add(attackCollider);
 
-            SpriteSheet ss = new SpriteSheet("Actors/hobo_run_sheet", 384, 384);
-            ss.AddAnimation("run", new int[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13 }, 15, OnFinishAnimation.Loop, false);
-            ss.AddAnimation("idle", new int[] { 0 }, 15, OnFinishAnimation.Loop, false);
+            SpriteSheet runSheet = new SpriteSheet("Actors/hobo_run_sheet", 384, 384);
+            runSheet.AddAnimation("run", new int[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13 }, 15, OnFinishAnimation.Loop, false);
+            runSheet.AddAnimation("idle", new int[] { 0 }, 15, OnFinishAnimation.Loop, false);
             // The 242 origin is off-centre in the 384-wide frame; Update switches it to 145 when
             // the sprite is flipped to face right.
-            ss.m_Origin = new Vector2(242.0f, 338.0f);
-            m_SpriteSheets.Add("run", ss);
-            m_SpriteParts.Add(ss);
+            runSheet.m_Origin = new Vector2(242.0f, 338.0f);
+            m_SpriteSheets.Add("run", runSheet);
+            m_SpriteParts.Add(runSheet);
 
-            SpriteSheet ss2 = new SpriteSheet("Actors/hobo_attack_sheet", 384, 384);
-            ss2.AddAnimation("attack", new int[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13 }, 15, OnFinishAnimation.Loop, false);
-            ss2.m_Origin = new Vector2(242.0f, 338.0f);
-            m_SpriteSheets.Add("attack", ss2);
-            m_SpriteParts.Add(ss2);
+            SpriteSheet attackSheet = new SpriteSheet("Actors/hobo_attack_sheet", 384, 384);
+            attackSheet.AddAnimation("attack", new int[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13 }, 15, OnFinishAnimation.Loop, false);
+            attackSheet.m_Origin = new Vector2(242.0f, 338.0f);
+            m_SpriteSheets.Add("attack", attackSheet);
+            m_SpriteParts.Add(attackSheet);
 
-            SpriteSheet ss3 = new SpriteSheet("Actors/hobo_death_sheet", 384, 384);
-            ss3.AddAnimation("death", new int[] { 0, 1, 2, 3, 4, 5, 6, 7, 8 }, 15, OnFinishAnimation.Stop, false);
-            ss3.m_Origin = new Vector2(242.0f, 338.0f);
-            m_SpriteSheets.Add("death", ss3);
-            m_SpriteParts.Add(ss3);
+            SpriteSheet deathSheet = new SpriteSheet("Actors/hobo_death_sheet", 384, 384);
+            deathSheet.AddAnimation("death", new int[] { 0, 1, 2, 3, 4, 5, 6, 7, 8 }, 15, OnFinishAnimation.Stop, false);
+            deathSheet.m_Origin = new Vector2(242.0f, 338.0f);
+            m_SpriteSheets.Add("death", deathSheet);
+            m_SpriteParts.Add(deathSheet);
 
             return true;
         }

@@ -51,19 +51,19 @@ namespace Lumberjack
 
             // All three sheets share 320x256 frames and origin (154,224), so switching between
             // them does not shift the sprite.
-            SpriteSheet idle = new SpriteSheet("Actors/porcupine_roll_sheet", 320, 256);
-            idle.AddAnimation("roll", new int[] { 0, 1, 2, 3 }, 15, OnFinishAnimation.Loop, false);
+            SpriteSheet roll = new SpriteSheet("Actors/porcupine_roll_sheet", 320, 256);
+            roll.AddAnimation("roll", new int[] { 0, 1, 2, 3 }, 15, OnFinishAnimation.Loop, false);
+            roll.m_Origin = new Vector2(154f, 224f);
+
+            m_SpriteSheets.Add("roll", roll);
+            m_SpriteParts.Add(roll);
+
+            SpriteSheet idle = new SpriteSheet("Actors/porcupine_idle_sheet", 320, 256);
+            idle.AddAnimation("idle", new int[] { 0,1, 2, 3 }, 15, OnFinishAnimation.Loop, false);
             idle.m_Origin = new Vector2(154f, 224f);
 
-            m_SpriteSheets.Add("roll", idle);
+            m_SpriteSheets.Add("idle", idle);
             m_SpriteParts.Add(idle);
-
-            SpriteSheet idle2 = new SpriteSheet("Actors/porcupine_idle_sheet", 320, 256);
-            idle2.AddAnimation("idle", new int[] { 0,1, 2, 3 }, 15, OnFinishAnimation.Loop, false);
-            idle2.m_Origin = new Vector2(154f, 224f);
-
-            m_SpriteSheets.Add("idle", idle2);
-            m_SpriteParts.Add(idle2);
 
             SpriteSheet death = new SpriteSheet("Actors/porcupine_death_sheet", 320, 256);
             death.AddAnimation("death", new int[]{0,1,2,3,4,5}, 15, OnFinishAnimation.Stop, false);

@@ -54,30 +54,30 @@ namespace Lumberjack
             m_Colliders.Add(attackCollider);
 
             // The "run" sheet also holds "idle", so both states use the same texture.
-            SpriteSheet ss = new SpriteSheet("Actors/raccoon_run_sheet", 320, 256);
-            ss.AddAnimation("run", new int[] { 0, 1, 2, 3, 4, 5, 6 }, 15, OnFinishAnimation.Loop, false);
-            ss.AddAnimation("idle", new int[] { 0 }, 15, OnFinishAnimation.Loop, false);
-            ss.m_Origin = new Vector2(160.0f, 192.0f);
-            m_SpriteSheets.Add("run", ss);
-            m_SpriteParts.Add(ss);
+            SpriteSheet runSheet = new SpriteSheet("Actors/raccoon_run_sheet", 320, 256);
+            runSheet.AddAnimation("run", new int[] { 0, 1, 2, 3, 4, 5, 6 }, 15, OnFinishAnimation.Loop, false);
+            runSheet.AddAnimation("idle", new int[] { 0 }, 15, OnFinishAnimation.Loop, false);
+            runSheet.m_Origin = new Vector2(160.0f, 192.0f);
+            m_SpriteSheets.Add("run", runSheet);
+            m_SpriteParts.Add(runSheet);
 
-            SpriteSheet ss2 = new SpriteSheet("Actors/raccoon_death1_sheet", 320, 256);
-            ss2.AddAnimation("death1", new int[] { 0, 1, 2, 3, 4, 5, 6, 7, 8 }, 15, OnFinishAnimation.Stop, false);
-            ss2.m_Origin = new Vector2(160.0f, 192.0f);
-            m_SpriteSheets.Add("death1", ss2);
-            m_SpriteParts.Add(ss2);
+            SpriteSheet death1Sheet = new SpriteSheet("Actors/raccoon_death1_sheet", 320, 256);
+            death1Sheet.AddAnimation("death1", new int[] { 0, 1, 2, 3, 4, 5, 6, 7, 8 }, 15, OnFinishAnimation.Stop, false);
+            death1Sheet.m_Origin = new Vector2(160.0f, 192.0f);
+            m_SpriteSheets.Add("death1", death1Sheet);
+            m_SpriteParts.Add(death1Sheet);
 
-            SpriteSheet ss3 = new SpriteSheet("Actors/raccoon_death2_sheet", 320, 256);
-            ss3.AddAnimation("death2", new int[] { 0, 1, 2, 3, 4, 5 }, 15, OnFinishAnimation.Stop, false);
-            ss3.m_Origin = new Vector2(160.0f, 192.0f);
-            m_SpriteSheets.Add("death2", ss3);
-            m_SpriteParts.Add(ss3);
+            SpriteSheet death2Sheet = new SpriteSheet("Actors/raccoon_death2_sheet", 320, 256);
+            death2Sheet.AddAnimation("death2", new int[] { 0, 1, 2, 3, 4, 5 }, 15, OnFinishAnimation.Stop, false);
+            death2Sheet.m_Origin = new Vector2(160.0f, 192.0f);
+            m_SpriteSheets.Add("death2", death2Sheet);
+            m_SpriteParts.Add(death2Sheet);
 
-            SpriteSheet ss4 = new SpriteSheet("Actors/raccoon_attack_sheet", 320, 256);
-            ss4.AddAnimation("attack", new int[] { 0, 1, 2, 3, 4, 5, 6, 7 }, 15, OnFinishAnimation.Loop, false);
-            ss4.m_Origin = new Vector2(160.0f, 192.0f);
-            m_SpriteSheets.Add("attack", ss4);
-            m_SpriteParts.Add(ss4);
+            SpriteSheet attackSheet = new SpriteSheet("Actors/raccoon_attack_sheet", 320, 256);
+            attackSheet.AddAnimation("attack", new int[] { 0, 1, 2, 3, 4, 5, 6, 7 }, 15, OnFinishAnimation.Loop, false);
+            attackSheet.m_Origin = new Vector2(160.0f, 192.0f);
+            m_SpriteSheets.Add("attack", attackSheet);
+            m_SpriteParts.Add(attackSheet);
 
             // shadow
             m_Shadow.m_Scale = new Vector2(0.8f);

@@ -62,34 +62,34 @@ namespace Lumberjack
             coll2.Active = false;
             m_Colliders.Add(coll2);
 
-            SpriteSheet sheet1 = new SpriteSheet("Actors/stag_walk_sheet", 1024, 768);
-            sheet1.AddAnimation("walk", new int[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 }, 15, OnFinishAnimation.Loop, false);
-            sheet1.m_Origin = new Vector2(575f, 715f);
-            m_SpriteSheets.Add("walk", sheet1);
-            m_SpriteParts.Add(sheet1);
+            SpriteSheet walkSheet = new SpriteSheet("Actors/stag_walk_sheet", 1024, 768);
+            walkSheet.AddAnimation("walk", new int[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 }, 15, OnFinishAnimation.Loop, false);
+            walkSheet.m_Origin = new Vector2(575f, 715f);
+            m_SpriteSheets.Add("walk", walkSheet);
+            m_SpriteParts.Add(walkSheet);
 
-            SpriteSheet sheet2 = new SpriteSheet("Actors/stag_attack_sheet", 1024, 768);
+            SpriteSheet attack1Sheet = new SpriteSheet("Actors/stag_attack_sheet", 1024, 768);
             // The attack sheet also holds the idle frame at index 0, so idle and the rush attack
             // share this sheet.
-            sheet2.AddAnimation("attack1", new int[] { 1 }, 1, OnFinishAnimation.Loop, false);
-            sheet2.AddAnimation("idle", new int[] { 0 }, 15, OnFinishAnimation.Loop, false);
-            sheet2.m_Origin = new Vector2(575f, 715f);
-            m_SpriteSheets.Add("attack1", sheet2);
-            m_SpriteParts.Add(sheet2);
+            attack1Sheet.AddAnimation("attack1", new int[] { 1 }, 1, OnFinishAnimation.Loop, false);
+            attack1Sheet.AddAnimation("idle", new int[] { 0 }, 15, OnFinishAnimation.Loop, false);
+            attack1Sheet.m_Origin = new Vector2(575f, 715f);
+            m_SpriteSheets.Add("attack1", attack1Sheet);
+            m_SpriteParts.Add(attack1Sheet);
 
-            SpriteSheet sheet3 = new SpriteSheet("Actors/stag_attack1_sheet", 1024, 768);
+            SpriteSheet attack2Sheet = new SpriteSheet("Actors/stag_attack1_sheet", 1024, 768);
             // The five repeated 0s hold the wind-up before the swing. The hit frame is sheet frame
             // 9.
-            sheet3.AddAnimation("attack2", new int[] { 0, 0, 0, 0, 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11 }, 15, OnFinishAnimation.Loop, false);
-            sheet3.m_Origin = new Vector2(575f, 715f);
-            m_SpriteSheets.Add("attack2", sheet3);
-            m_SpriteParts.Add(sheet3);
+            attack2Sheet.AddAnimation("attack2", new int[] { 0, 0, 0, 0, 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11 }, 15, OnFinishAnimation.Loop, false);
+            attack2Sheet.m_Origin = new Vector2(575f, 715f);
+            m_SpriteSheets.Add("attack2", attack2Sheet);
+            m_SpriteParts.Add(attack2Sheet);
 
-            SpriteSheet sheet4 = new SpriteSheet("Actors/stag_death_sheet", 1024, 768);
-            sheet4.AddAnimation("death", new int[] { 0, 1, 2, 3, 4, 5, 6, 7 }, 15, OnFinishAnimation.Stop, false);
-            sheet4.m_Origin = new Vector2(575f, 715f);
-            m_SpriteSheets.Add("death", sheet4);
-            m_SpriteParts.Add(sheet4);
+            SpriteSheet deathSheet = new SpriteSheet("Actors/stag_death_sheet", 1024, 768);
+            deathSheet.AddAnimation("death", new int[] { 0, 1, 2, 3, 4, 5, 6, 7 }, 15, OnFinishAnimation.Stop, false);
+            deathSheet.m_Origin = new Vector2(575f, 715f);
+            m_SpriteSheets.Add("death", deathSheet);
+            m_SpriteParts.Add(deathSheet);
 
             return true;
         }

@@ -44,11 +44,11 @@ namespace Lumberjack
             m_Colliders.Add(lc);
 
             // This sheet is index 0 only until the first OnEnterState clears the list.
-            SpriteSheet idle = new SpriteSheet("Actors/Wolf", 224, 160);
-            idle.AddAnimation("temp", new int[] { 0 }, 1, OnFinishAnimation.Stop);
-            idle.m_Origin = new Vector2(112.0f, 160.0f);
-            m_SpriteSheets.Add("temp", idle);
-            m_SpriteParts.Add(idle);
+            SpriteSheet tempSheet = new SpriteSheet("Actors/Wolf", 224, 160);
+            tempSheet.AddAnimation("temp", new int[] { 0 }, 1, OnFinishAnimation.Stop);
+            tempSheet.m_Origin = new Vector2(112.0f, 160.0f);
+            m_SpriteSheets.Add("temp", tempSheet);
+            m_SpriteParts.Add(tempSheet);
 
             SpriteSheet attack = new SpriteSheet("Actors/wolf_attack_sheet", 384, 320);
             attack.AddAnimation("attack",
@@ -68,17 +68,17 @@ namespace Lumberjack
             m_SpriteSheets.Add("death", death);
             m_SpriteParts.Add(death);
 
-            SpriteSheet walk = new SpriteSheet("Actors/wolf_run_sheet", 384, 320);
-            walk.AddAnimation("run",
+            SpriteSheet run = new SpriteSheet("Actors/wolf_run_sheet", 384, 320);
+            run.AddAnimation("run",
                 new int[] { 0, 1, 2, 3, 4 },
                 15,
                 OnFinishAnimation.Loop);
             // Idle is the first run frame, so idle and run share the "run" sheet key used in
             // OnEnterState.
-            walk.AddAnimation("idle", new int[] { 0 }, 15, OnFinishAnimation.Loop);
-            walk.m_Origin = new Vector2(224.0f, 274.0f);
-            m_SpriteSheets.Add("run", walk);
-            m_SpriteParts.Add(walk);
+            run.AddAnimation("idle", new int[] { 0 }, 15, OnFinishAnimation.Loop);
+            run.m_Origin = new Vector2(224.0f, 274.0f);
+            m_SpriteSheets.Add("run", run);
+            m_SpriteParts.Add(run);
 
             m_Shadow.m_Scale = new Vector2(2.0f, 1.0f);
 
