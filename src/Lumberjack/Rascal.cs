@@ -201,9 +201,9 @@ namespace Lumberjack
 
                                 // Aims 128 units above the target position. If the two points
                                 // coincide, the zero vector gives NaN when normalized.
-                                Vector2 target = m_CurrentTarget - new Vector2(0, 128) - rock.Position;
-                                target.Normalize();
-                                rock.Fire(target);
+                                Vector2 direction = m_CurrentTarget - new Vector2(0, 128) - rock.Position;
+                                direction.Normalize();
+                                rock.Fire(direction);
                                 m_RockThrown = true;
                             }
                         }

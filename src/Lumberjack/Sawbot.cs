@@ -224,11 +224,11 @@ namespace Lumberjack
             // Move towards the player if he's close enough.
             if( Vector2.Distance( Position, m_CurrentTarget ) < 400 && m_CurrentState != EnemyState.Running )
             {
-                Vector2 distance = m_CurrentTarget - m_Position;
-                distance.Normalize();
+                Vector2 direction = m_CurrentTarget - m_Position;
+                direction.Normalize();
                 // Adds up to 550 px/s of velocity per second towards the target on each axis. At
                 // 60 fps that is about 9.2 px/s per frame.
-                m_Velocity += distance * new Vector2( xSpeed, ySpeed ) * (float)gameTime.ElapsedGameTime.TotalSeconds;
+                m_Velocity += direction * new Vector2( xSpeed, ySpeed ) * (float)gameTime.ElapsedGameTime.TotalSeconds;
                 m_DesiredState = EnemyState.Running;
             }
         }
