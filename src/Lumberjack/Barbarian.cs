@@ -121,8 +121,8 @@ namespace Lumberjack
                         }
                     }
 
-                    ((m_Colliders[1] as LineCollider)).V1 = Position - new Vector2(0.0f, 96.0f);
-                    ((m_Colliders[1] as LineCollider)).V2 = Position - new Vector2(-128.0f, 96.0f);
+                    (m_Colliders[1] as LineCollider).V1 = Position - new Vector2(0.0f, 96.0f);
+                    (m_Colliders[1] as LineCollider).V2 = Position - new Vector2(-128.0f, 96.0f);
                 }
                 else // Going left
                 {
@@ -137,8 +137,8 @@ namespace Lumberjack
                         }
                     }
 
-                    ((m_Colliders[1] as LineCollider)).V1 = Position - new Vector2(0.0f, 96.0f);
-                    ((m_Colliders[1] as LineCollider)).V2 = Position - new Vector2(128.0f, 96.0f);
+                    (m_Colliders[1] as LineCollider).V1 = Position - new Vector2(0.0f, 96.0f);
+                    (m_Colliders[1] as LineCollider).V2 = Position - new Vector2(128.0f, 96.0f);
                 }
             }
             

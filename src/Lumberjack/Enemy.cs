@@ -440,7 +440,7 @@ namespace Lumberjack
                 if (TimeoutDecal.instanceCounter < 100)
                 {
                     TimeoutDecal splash = new TimeoutDecal(decalName, 5f, true);
-                    splash.Position = this.Position - new Vector2(0, (32f));
+                    splash.Position = this.Position - new Vector2(0, 32f);
                     splash.NoParallax = true;
                     splash.Layer = this.Layer + m_LayerAdjustment + Globals.RandFloatRange(0.01f, 0.02f);
                     splash.Init();

@@ -108,8 +108,8 @@ namespace Lumberjack
                         m_SpriteParts[0].m_Origin = new Vector2(274.0f, 401.0f);
                     }
 
-                    ((m_Colliders[1] as LineCollider)).V1 = Position - new Vector2(0.0f, 96.0f);
-                    ((m_Colliders[1] as LineCollider)).V2 = Position - new Vector2(-128.0f, 96.0f);
+                    (m_Colliders[1] as LineCollider).V1 = Position - new Vector2(0.0f, 96.0f);
+                    (m_Colliders[1] as LineCollider).V2 = Position - new Vector2(-128.0f, 96.0f);
                 }
                 else // Going left
                 {
@@ -119,8 +119,8 @@ namespace Lumberjack
                         m_SpriteParts[0].m_Origin = new Vector2(274.0f, 401.0f);
                     }
 
-                    ((m_Colliders[1] as LineCollider)).V1 = Position - new Vector2(0.0f, 96.0f);
-                    ((m_Colliders[1] as LineCollider)).V2 = Position - new Vector2(128.0f, 96.0f);
+                    (m_Colliders[1] as LineCollider).V1 = Position - new Vector2(0.0f, 96.0f);
+                    (m_Colliders[1] as LineCollider).V2 = Position - new Vector2(128.0f, 96.0f);
                 }
             }
             

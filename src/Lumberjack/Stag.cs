@@ -112,8 +112,8 @@ namespace Lumberjack
                         m_SpriteParts[0].m_FlipX = true;
                         m_SpriteParts[0].m_Origin = new Vector2(575f, 715f);
                     }
-                    ((m_Colliders[1] as LineCollider).V1) = Position - new Vector2(0f, 128f);
-                    ((m_Colliders[1] as LineCollider).V2) = Position - new Vector2(-256f, 128f);
+                    (m_Colliders[1] as LineCollider).V1 = Position - new Vector2(0f, 128f);
+                    (m_Colliders[1] as LineCollider).V2 = Position - new Vector2(-256f, 128f);
                 }
                 else
                 {
@@ -122,12 +122,12 @@ namespace Lumberjack
                         m_SpriteParts[0].m_FlipX = false;
                         m_SpriteParts[0].m_Origin = new Vector2(575f, 715f);
                     }
-                    ((m_Colliders[1] as LineCollider).V1) = Position - new Vector2(0f, 128f);
-                    ((m_Colliders[1] as LineCollider).V2) = Position - new Vector2(256f, 128f);
+                    (m_Colliders[1] as LineCollider).V1 = Position - new Vector2(0f, 128f);
+                    (m_Colliders[1] as LineCollider).V2 = Position - new Vector2(256f, 128f);
                 }
             }
 
-            ((m_Colliders[0] as CircleCollider).Center) = Position - new Vector2(0, 120f);
+            (m_Colliders[0] as CircleCollider).Center = Position - new Vector2(0, 120f);
 
             // A dying stag has every collider turned off after base.Update, so it can neither be
             // hit nor deal damage.
@@ -388,7 +388,7 @@ namespace Lumberjack
                 if (TimeoutDecal.instanceCounter < 100)
                 {
                     TimeoutDecal splash = new TimeoutDecal(decalName, 5f, true);
-                    splash.Position = this.Position - new Vector2(0, (32f));
+                    splash.Position = this.Position - new Vector2(0, 32f);
                     splash.NoParallax = true;
                     splash.Layer = this.Layer + m_LayerAdjustment + Globals.RandFloatRange(0.01f, 0.02f);
                     splash.Init();

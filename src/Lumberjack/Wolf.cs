@@ -109,8 +109,8 @@ namespace Lumberjack
                         m_SpriteParts[0].m_Origin = new Vector2(224.0f, 274.0f);
                     }
 
-                    ((m_Colliders[1] as LineCollider)).V1 = Position - new Vector2(0.0f, 64.0f);
-                    ((m_Colliders[1] as LineCollider)).V2 = Position - new Vector2(-128.0f, 64.0f);
+                    (m_Colliders[1] as LineCollider).V1 = Position - new Vector2(0.0f, 64.0f);
+                    (m_Colliders[1] as LineCollider).V2 = Position - new Vector2(-128.0f, 64.0f);
                     (m_Colliders[0] as CircleCollider).Center = this.Position - new Vector2(16.0f, 64.0f);
                 }
                 else // Going left
@@ -123,8 +123,8 @@ namespace Lumberjack
                         m_SpriteParts[0].m_Origin = new Vector2(224.0f, 274.0f);
                     }
 
-                    ((m_Colliders[1] as LineCollider)).V1 = Position - new Vector2(64.0f, 64.0f);
-                    ((m_Colliders[1] as LineCollider)).V2 = Position - new Vector2(192.0f, 64.0f);
+                    (m_Colliders[1] as LineCollider).V1 = Position - new Vector2(64.0f, 64.0f);
+                    (m_Colliders[1] as LineCollider).V2 = Position - new Vector2(192.0f, 64.0f);
                     (m_Colliders[0] as CircleCollider).Center = this.Position - new Vector2(48.0f, 64.0f);
                 }
             }
