@@ -120,8 +120,7 @@ namespace Lumberjack
                 }
             }
 
-            CircleCollider enemyCollider = (m_Colliders[0] as CircleCollider);
-            enemyCollider.Center = Position - new Vector2(0.0f, 72.0f);
+            (m_Colliders[0] as CircleCollider).Center = Position - new Vector2(0.0f, 72.0f);
         }
 
         protected override void OnEnterState(EnemyState state)
