@@ -158,7 +158,7 @@ namespace Lumberjack
             }
 
             // With ZoomLerp 0.99, each frame moves zoom 1% of the remaining way to the target.
-            m_Zoom = MathHelper.Lerp((float)m_TargetZoom, (float)m_Zoom, m_ZoomLerp);
+            m_Zoom = MathHelper.Lerp(m_TargetZoom, m_Zoom, m_ZoomLerp);
 
             // A nonzero angular velocity spins without limit and skips the move toward the target
             // angle.

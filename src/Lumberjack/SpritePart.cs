@@ -86,13 +86,13 @@ namespace Lumberjack
                 // The tint is rebuilt as an opaque colour and then scaled by its own alpha, which
                 // gives premultiplied colour for the default alpha blending.
                 spriteBatch.Draw(m_Texture, parent.Position + m_Offset + layerOffset, null,
-                new Color((int)m_Tint.R, (int)m_Tint.G, (int)m_Tint.B) * (m_Tint.A / 255.0f),
+                new Color(m_Tint.R, m_Tint.G, m_Tint.B) * (m_Tint.A / 255.0f),
                 parent.Angle + m_Angle, m_Origin, parent.Scale * m_Scale, effects, calculatedLayer);
             }
             else
             {
                 spriteBatch.Draw(m_Texture, parent.Position + m_Offset + layerOffset, m_Source,
-                    new Color((int)m_Tint.R, (int)m_Tint.G, (int)m_Tint.B) * (m_Tint.A / 255.0f),
+                    new Color(m_Tint.R, m_Tint.G, m_Tint.B) * (m_Tint.A / 255.0f),
                     parent.Angle + m_Angle, m_Origin, parent.Scale * m_Scale, effects,
                     calculatedLayer);
             }
@@ -300,7 +300,7 @@ namespace Lumberjack
                 }
                 spriteBatch.Draw(
                     m_ParticleTextures[m_Particles[i].texture], m_Particles[i].position + parentPosition, null,
-                    new Color((int)m_Particles[i].color.R, (int)m_Particles[i].color.G, (int)m_Particles[i].color.B) * (m_Particles[i].color.A / 255.0f),
+                    new Color(m_Particles[i].color.R, m_Particles[i].color.G, m_Particles[i].color.B) * (m_Particles[i].color.A / 255.0f),
                 m_Particles[i].angle + parentAngle, m_Origin, m_Particles[i].scale * parentScale, effects,
                 spriteBatch.GraphicsDevice.BlendState == BlendState.Additive ? 0.0f : layer);
             }

@@ -174,13 +174,13 @@ namespace Lumberjack
                 // submitted after them.
                 for (int i = 0; i < m_BlurFrames.Count; i++)
                 {
-                    spriteBatch.Draw(m_Texture, parent.Position + m_Offset + parallaxOffset, m_BlurFrames[i], new Color((int)m_Tint.R, (int)m_Tint.G, (int)m_Tint.B) * ((m_Tint.A * m_BlurAlpha[i]) / 255.0f), parent.Angle + m_Angle, m_Origin, parent.Scale * m_Scale, effects, depth);
+                    spriteBatch.Draw(m_Texture, parent.Position + m_Offset + parallaxOffset, m_BlurFrames[i], new Color(m_Tint.R, m_Tint.G, m_Tint.B) * ((m_Tint.A * m_BlurAlpha[i]) / 255.0f), parent.Angle + m_Angle, m_Origin, parent.Scale * m_Scale, effects, depth);
                 }
             }
 
             // Colour is rebuilt from RGB and scaled by alpha, which gives premultiplied alpha as
             // XNA 4.0 blending expects.
-            spriteBatch.Draw(m_Texture, parent.Position + m_Offset + parallaxOffset, m_Source, new Color((int)m_Tint.R, (int)m_Tint.G, (int)m_Tint.B) * (m_Tint.A / 255.0f), parent.Angle + m_Angle, m_Origin, parent.Scale * m_Scale, effects, depth);
+            spriteBatch.Draw(m_Texture, parent.Position + m_Offset + parallaxOffset, m_Source, new Color(m_Tint.R, m_Tint.G, m_Tint.B) * (m_Tint.A / 255.0f), parent.Angle + m_Angle, m_Origin, parent.Scale * m_Scale, effects, depth);
         }
 
         /// <summary>

@@ -81,7 +81,7 @@ namespace Lumberjack
                     m_Alpha -= 1.0f * (float)gameTime.ElapsedGameTime.TotalSeconds;
                     // Alpha 0.5 gives a tint alpha of 127; alpha may dip slightly below 0 for one
                     // frame before removal, which is drawn as 0.
-                    m_SpriteParts[0].m_Tint.A = (byte)((float)0xff * MathHelper.Max(m_Alpha, 0.0f));
+                    m_SpriteParts[0].m_Tint.A = (byte)(0xff * MathHelper.Max(m_Alpha, 0.0f));
                 }
             }
         }
