@@ -49,7 +49,7 @@ class Utils
         texture.GetData( pixels );
 
         // Color.Black (0,0,0,255) as epsilon means exact matches only.
-        bool hasE = ( epsilon == Color.Black ) ? false : true;
+        bool hasEpsilon = ( epsilon == Color.Black ) ? false : true;
 
         for( int i = 0; i < size; i++ )
         {
@@ -65,7 +65,7 @@ class Utils
                 continue;
             }
 
-            if( hasE )
+            if( hasEpsilon )
             {
                 if( Math.Abs( target.R - pixels[i].R ) <= epsilon.R &&
                    Math.Abs( target.G - pixels[i].G ) <= epsilon.G &&

@@ -54,12 +54,12 @@ namespace Lumberjack
             m_GroundSprite.m_Origin = new Vector2( 156.0f, 194.0f );
             m_SpriteParts.Add( m_GroundSprite );
 
-            CircleCollider _collider = new CircleCollider();
-            _collider.Radius = 96.0f;
+            CircleCollider collider = new CircleCollider();
+            collider.Radius = 96.0f;
             // Circle centre sits one radius above Position, so the circle rests on the object's
             // base point.
-            _collider.Center = Position - new Vector2( 0.0f, 96.0f );
-            m_Colliders.Add( _collider );
+            collider.Center = Position - new Vector2( 0.0f, 96.0f );
+            m_Colliders.Add( collider );
 
             return true;
         }

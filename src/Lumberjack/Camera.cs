@@ -286,8 +286,8 @@ namespace Lumberjack
                 return Vector2.Zero;
             // Offset scales with layer and distance from the camera position, and is zeroed on any
             // axis with parallax off.
-            Vector2 len = Position - p;
-            return -len * layer * m_ParallaxScale * new Vector2((XParallax ? 1 : 0), (YParallax ? 1 : 0));
+            Vector2 difference = Position - p;
+            return -difference * layer * m_ParallaxScale * new Vector2((XParallax ? 1 : 0), (YParallax ? 1 : 0));
         }
 
     }

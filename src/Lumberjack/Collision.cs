@@ -286,9 +286,9 @@ namespace Lumberjack
             // from the circle toward the line.
             Vector2 closestPoint = ClosestPointOnLineSegment(c2.Center, c1.V1, c1.V2);
             closestPoint -= c2.Center;
-            float len = Vector2.Dot(closestPoint, closestPoint);
+            float lengthSquared = Vector2.Dot(closestPoint, closestPoint);
 
-            if (len <= c2.Radius * c2.Radius)
+            if (lengthSquared <= c2.Radius * c2.Radius)
             {
                 response.ValidCollision = true;
                 response.Magnitude = c2.Radius - closestPoint.Length();
