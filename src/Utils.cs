@@ -49,7 +49,7 @@ class Utils
         texture.GetData( pixels );
 
         // Color.Black (0,0,0,255) as epsilon means exact matches only.
-        bool hasEpsilon = ( epsilon == Color.Black ) ? false : true;
+        bool hasEpsilon = epsilon != Color.Black;
 
         for( int i = 0; i < size; i++ )
         {
