@@ -100,16 +100,15 @@ class Utils
     /// </summary>
     public static string SplitString( string text, SpriteFont font, float scale, int lineLength )
     {
-        string input = text;
         string output = string.Empty;
         int lastSpace = 0, lastLine = 0;
 
-        for( int i = 0; i < input.Length; i++ )
+        for( int i = 0; i < text.Length; i++ )
         {
-            if( input[i] != ' ' )
+            if( text[i] != ' ' )
                 continue;
 
-            if( font.MeasureString( input.Substring( lastLine, i - lastLine ) ).X * scale < lineLength )
+            if( font.MeasureString( text.Substring( lastLine, i - lastLine ) ).X * scale < lineLength )
             {
                 lastSpace = i;
                 continue;
@@ -120,20 +119,20 @@ class Utils
             if( lastSpace <= lastLine )
                 lastSpace = i;
 
-            output += input.Substring( lastLine, lastSpace - lastLine ) + '\n';
+            output += text.Substring( lastLine, lastSpace - lastLine ) + '\n';
             lastLine = lastSpace;
             // Resumes scanning from the break. The space starts the next line's text.
             i = lastSpace;
         }
 
         // The last word still breaks at the last space that fits when it overflows the line.
-        if( lastSpace > lastLine && font.MeasureString( input.Substring( lastLine ) ).X * scale >= lineLength )
+        if( lastSpace > lastLine && font.MeasureString( text.Substring( lastLine ) ).X * scale >= lineLength )
         {
-            output += input.Substring( lastLine, lastSpace - lastLine ) + '\n';
+            output += text.Substring( lastLine, lastSpace - lastLine ) + '\n';
             lastLine = lastSpace;
         }
 
-        output += input.Substring( lastLine, input.Length - lastLine );
+        output += text.Substring( lastLine, text.Length - lastLine );
 
         return output;
     }

@@ -259,7 +259,6 @@ namespace Lumberjack
             // A layer of -1 means screen space, so the point comes back unchanged.
             if (layer == -1)
                 return screen;
-            Vector2 v = screen;
 
             float depth = 1;
             if (layer != 0)
@@ -276,8 +275,7 @@ namespace Lumberjack
             transform.M42 *= depth;
             
 
-            v = Vector2.Transform(v, transform);
-            return v;
+            return Vector2.Transform(screen, transform);
         }
 
         public Vector2 GetParallaxOffset(Vector2 p, float layer)

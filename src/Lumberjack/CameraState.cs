@@ -44,13 +44,11 @@ namespace Lumberjack
         /// </summary>
         public bool HandleIntersects(Vector2 p, Camera camera)
         {
-            Vector2 v = p;
-
-            v = Vector2.Transform(v, Matrix.Invert(camera.ViewMatrix));
+            Vector2 worldPoint = Vector2.Transform(p, Matrix.Invert(camera.ViewMatrix));
 
             Rectangle r = new Rectangle((int)(m_Position.X - 32), (int)(m_Position.Y - 32), 64, 64);
 
-            if (r.Contains((int)v.X, (int)v.Y))
+            if (r.Contains((int)worldPoint.X, (int)worldPoint.Y))
             {
                 return true;
             }

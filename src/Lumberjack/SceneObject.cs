@@ -322,11 +322,9 @@ namespace Lumberjack
         /// </summary>
         public bool HandleIntersects(Vector2 p)
         {
-            Vector2 pp = p;
+            Vector2 worldPoint = Vector2.Transform(p, Matrix.Invert(this.SceneManager.Camera.ViewMatrix));
 
-            pp = Vector2.Transform(pp, Matrix.Invert(this.SceneManager.Camera.ViewMatrix));
-
-            if (m_Handle.Contains((int)pp.X, (int)pp.Y))
+            if (m_Handle.Contains((int)worldPoint.X, (int)worldPoint.Y))
                 return true;
 
             return false;

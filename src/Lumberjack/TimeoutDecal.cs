@@ -39,8 +39,7 @@ namespace Lumberjack
             base.Init();
             m_Alpha = 1.0f;
 
-            SpritePart sp = new SpritePart (m_TextureName);
-            m_SpriteParts.Add(sp);
+            m_SpriteParts.Add(new SpritePart (m_TextureName));
 
             return true;
         }
