@@ -8,9 +8,6 @@ namespace Lumberjack
         Stop,           // just stop playing
         Loop,           // loop back to the start
         Rewind,         // rewinds the animation
-        /// <summary>
-        /// The comment states that this mode currently plays the animation backwards.
-        /// </summary>
         RewindLoop,     // rewinds then loops        - currently this actually plays it backwards
 
         NULL
