@@ -96,8 +96,6 @@ namespace Lumberjack
         /// </summary>
         public static bool SaveGame(SaveGameData data)
         {
-            FileAction saveAction = null;
-
             if (!SaveGamesEnabled)
                 return false;
 
@@ -117,11 +115,11 @@ namespace Lumberjack
 
                     // Save is synchronous here, so the closure runs with data before the method
                     // returns.
-                    saveDevice.Save("SaveData", "SaveGame01", saveAction ?? (saveAction = stream =>
+                    saveDevice.Save("SaveData", "SaveGame01", stream =>
                     {
                         var serializer = new XmlSerializer(typeof(SaveGameData));
                         serializer.Serialize(stream, data);
-                    }));
+                    });
                     return true;
                 }
                 else
@@ -264,18 +262,16 @@ namespace Lumberjack
         /// </summary>
         public static bool Save(string containerName, string filename, string savestring)
         {
-            FileAction saveAction = null;
-
             if (saveDevice.IsReady)
             {
 
-                saveDevice.SaveAsync(containerName, filename, saveAction ?? (saveAction = stream =>
+                saveDevice.SaveAsync(containerName, filename, stream =>
                 {
                     using (StreamWriter writer = new StreamWriter(stream))
                     {
                         writer.WriteLine(savestring);
                     }
-                }));
+                });
                 return true;
             }
             else
