@@ -209,7 +209,6 @@ namespace Lumberjack
         {
             try
             {
-                Level holder = default(Level);
                 string basename = @"Content/Levels/";
                 string filename = basename + levelname;
 
@@ -217,8 +216,7 @@ namespace Lumberjack
                     XmlSerializer serializer = new XmlSerializer(typeof(Level));
                     using (Stream stream = TitleContainer.OpenStream(filename))
                     {
-                        holder = (Level)serializer.Deserialize(stream);
-                        level = holder;
+                        level = (Level)serializer.Deserialize(stream);
                     }
 
                 return true;
@@ -481,14 +479,12 @@ namespace Lumberjack
         /// </summary>
         public static int RandIntRange(int min, int max)
         {
-            int result = (int)(Random.NextDouble() * (max - min) + min);
-            return result;
+            return (int)(Random.NextDouble() * (max - min) + min);
         }
 
         public static float RandFloatRange(float min, float max)
         {
-            float result = (float)Random.NextDouble() * (max - min) + min;
-            return result;
+            return (float)Random.NextDouble() * (max - min) + min;
         }
 
 
