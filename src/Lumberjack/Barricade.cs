@@ -114,7 +114,6 @@ namespace Lumberjack
             }
 
             Audio.PlaySound("hit_wood");
-            new SpritePart();
 
             // States above 2 match no case, so further hits keep the last sprites and only spawn
             // particles.

@@ -125,7 +125,6 @@ namespace Lumberjack
             }
 
             Audio.PlaySound("hit_wood");
-            SpritePart emitter = new SpritePart();
             // At stage 3 and above no case matches, so the sprite list is left as stage 2 left it.
             switch (m_DamageState)
             {
