@@ -190,7 +190,7 @@ namespace Lumberjack
 
             // Shown in an empty slot when enough controllers are connected and the round is not
             // lost.
-            string textRight = "Press START to join";
+            string joinPrompt = "Press START to join";
             Vector2 resolution = new Vector2(Globals.SCREEN_WIDTH, Globals.SCREEN_HEIGHT);
 
             if ( m_PlayerIndices[0] != null )
@@ -240,7 +240,7 @@ namespace Lumberjack
             }
             else if ( connectedControllerCount > 0 && !allPlayersDead)
             {
-                spriteBatch.DrawString ( m_HUDFont, textRight, m_Inset * new Vector2(1,1), Color.White );
+                spriteBatch.DrawString ( m_HUDFont, joinPrompt, m_Inset * new Vector2(1,1), Color.White );
             }
 
             if ( m_PlayerIndices[1] != null )
@@ -290,7 +290,7 @@ namespace Lumberjack
             else if ( connectedControllerCount > 1 && !allPlayersDead)
             {
                 // Right-aligned by measuring the prompt, matching the right-hand slot layout.
-                spriteBatch.DrawString ( m_HUDFont, textRight, m_Inset * new Vector2(-1,1) + resolution * new Vector2(1,0), Color.White, 0, m_HUDFont.MeasureString(textRight) * new Vector2(1,0), 1, SpriteEffects.None, 0 );
+                spriteBatch.DrawString ( m_HUDFont, joinPrompt, m_Inset * new Vector2(-1,1) + resolution * new Vector2(1,0), Color.White, 0, m_HUDFont.MeasureString(joinPrompt) * new Vector2(1,0), 1, SpriteEffects.None, 0 );
             }
 
             if ( m_PlayerIndices[2] != null )
@@ -340,7 +340,7 @@ namespace Lumberjack
             else if ( connectedControllerCount > 2 && !allPlayersDead)
             {
                 // Anchored by its bottom-left corner, so the prompt sits above the bottom inset.
-                spriteBatch.DrawString ( m_HUDFont, textRight, m_Inset * new Vector2(1,-1) + resolution * new Vector2(0,1), Color.White, 0, m_HUDFont.MeasureString(textRight) * new Vector2(0,1), 1, SpriteEffects.None, 0 );
+                spriteBatch.DrawString ( m_HUDFont, joinPrompt, m_Inset * new Vector2(1,-1) + resolution * new Vector2(0,1), Color.White, 0, m_HUDFont.MeasureString(joinPrompt) * new Vector2(0,1), 1, SpriteEffects.None, 0 );
             }
 
             if ( m_PlayerIndices[3] != null )
@@ -385,7 +385,7 @@ namespace Lumberjack
             {
                 // Using the full measured size as the origin places the prompt's bottom-right
                 // corner at the inset point.
-                spriteBatch.DrawString ( m_HUDFont, textRight, m_Inset * new Vector2(-1,-1) + resolution, Color.White, 0, m_HUDFont.MeasureString(textRight), 1, SpriteEffects.None, 0 );
+                spriteBatch.DrawString ( m_HUDFont, joinPrompt, m_Inset * new Vector2(-1,-1) + resolution, Color.White, 0, m_HUDFont.MeasureString(joinPrompt), 1, SpriteEffects.None, 0 );
             }
         }
 

@@ -210,9 +210,9 @@ namespace Lumberjack
                 DrawSafeBorder();
                 m_SpriteBatch.Begin();
 
-                string sFps = "DEBUG";
-                m_SpriteBatch.DrawString(m_ScreenManager.Font, sFps,
-                    new Vector2(Globals.SCREEN_WIDTH - (m_ScreenManager.Font.MeasureString(sFps).X * 0.25f), 0),
+                string debugText = "DEBUG";
+                m_SpriteBatch.DrawString(m_ScreenManager.Font, debugText,
+                    new Vector2(Globals.SCREEN_WIDTH - (m_ScreenManager.Font.MeasureString(debugText).X * 0.25f), 0),
                     Color.Red, 0.0f, Vector2.Zero, 0.25f, SpriteEffects.None, 0.0f);
                 m_SpriteBatch.End();
             }
