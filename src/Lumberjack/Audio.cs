@@ -281,9 +281,9 @@ namespace Lumberjack
         {
             // Each call takes a new cue from the sound bank and starts it. The caller keeps it in
             // order to stop it or change its volume.
-            Cue _Cue = soundBank.GetCue(cueName);
-            _Cue.Play();
-            return _Cue;
+            Cue cue = soundBank.GetCue(cueName);
+            cue.Play();
+            return cue;
         }
 
         /**

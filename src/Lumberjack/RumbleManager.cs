@@ -52,37 +52,37 @@ namespace Lumberjack
 
             // Dead events are only gathered here and removed after the loop, because removing from
             // a dictionary during foreach throws.
-            foreach(KeyValuePair<String, RumbleEvent> obj in m_RumbleEvents)
+            foreach(KeyValuePair<String, RumbleEvent> entry in m_RumbleEvents)
             {
-                obj.Value.Update(gameTime);
+                entry.Value.Update(gameTime);
 
-                switch(obj.Value.PlayerIndex)
+                switch(entry.Value.PlayerIndex)
                 {
                     case(PlayerIndex.One):
                     {
-                        rightMotors1 += obj.Value.RightMotor;
-                        leftMotors1 += obj.Value.LeftMotor;
+                        rightMotors1 += entry.Value.RightMotor;
+                        leftMotors1 += entry.Value.LeftMotor;
                         break;
                     }
 
                     case (PlayerIndex.Two):
                     {
-                        rightMotors2 += obj.Value.RightMotor;
-                        leftMotors2 += obj.Value.LeftMotor;
+                        rightMotors2 += entry.Value.RightMotor;
+                        leftMotors2 += entry.Value.LeftMotor;
                         break;
                     }
 
                     case (PlayerIndex.Three):
                     {
-                        rightMotors3 += obj.Value.RightMotor;
-                        leftMotors3 += obj.Value.LeftMotor;
+                        rightMotors3 += entry.Value.RightMotor;
+                        leftMotors3 += entry.Value.LeftMotor;
                         break;
                     }
 
                     case (PlayerIndex.Four):
                     {
-                        rightMotors4 += obj.Value.RightMotor;
-                        leftMotors4 += obj.Value.LeftMotor;
+                        rightMotors4 += entry.Value.RightMotor;
+                        leftMotors4 += entry.Value.LeftMotor;
                         break;
                     }
 
@@ -94,8 +94,8 @@ namespace Lumberjack
 
                 // Its last motor values have already been added above, so a dying event still
                 // contributes on this frame.
-                if(obj.Value.CurrentState == RumbleState.Dead)
-                    m_ToBeDeleted.Add(obj.Key);
+                if(entry.Value.CurrentState == RumbleState.Dead)
+                    m_ToBeDeleted.Add(entry.Key);
                 
             }
 
