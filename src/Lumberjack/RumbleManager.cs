@@ -23,8 +23,7 @@ namespace Lumberjack
             {
                 for(int a = 0; a < 4; a++)
                 {
-                    GamePadCapabilities cap = GamePad.GetCapabilities((PlayerIndex)a);
-                    if(cap.IsConnected)
+                    if(GamePad.GetCapabilities((PlayerIndex)a).IsConnected)
                         GamePad.SetVibration((PlayerIndex)a, 0.0f, 0.0f);
                 }
 
@@ -107,8 +106,7 @@ namespace Lumberjack
             m_ToBeDeleted.Clear();
 
             //PlayerOne
-            GamePadCapabilities caps1 = GamePad.GetCapabilities(PlayerIndex.One);
-            if(caps1.IsConnected)
+            if(GamePad.GetCapabilities(PlayerIndex.One).IsConnected)
             {
                 // Overlapping events can add up past 1, so each total is clamped to the 0 to 1
                 // range the gamepad accepts.
@@ -119,8 +117,7 @@ namespace Lumberjack
             }
             
             //PlayerTwo
-            GamePadCapabilities caps2 = GamePad.GetCapabilities(PlayerIndex.Two);
-            if(caps2.IsConnected)
+            if(GamePad.GetCapabilities(PlayerIndex.Two).IsConnected)
             {
                 rightMotors2 = Math.Min(Math.Max(rightMotors2, 0), 1);
                 leftMotors2 = Math.Min(Math.Max(leftMotors2, 0), 1);
@@ -128,8 +125,7 @@ namespace Lumberjack
                 GamePad.SetVibration(PlayerIndex.Two, leftMotors2, rightMotors2);
             }
 
-            GamePadCapabilities caps3 = GamePad.GetCapabilities(PlayerIndex.Three);
-            if(caps3.IsConnected)
+            if(GamePad.GetCapabilities(PlayerIndex.Three).IsConnected)
             {
                 rightMotors3 = Math.Min(Math.Max(rightMotors3, 0), 1);
                 leftMotors3 = Math.Min(Math.Max(leftMotors3, 0), 1);
