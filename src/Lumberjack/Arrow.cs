@@ -50,8 +50,8 @@ namespace Lumberjack
             if (m_Direction != Vector2.Zero)
                 m_SpriteParts[0].m_Angle = (float)Math.Atan2(-m_Direction.Y, -m_Direction.X);
 
-            ((m_Colliders[0] as LineCollider)).V1 = Position + m_Direction * 111;
-            ((m_Colliders[0] as LineCollider)).V2 = Position - m_Direction * 111;
+            (m_Colliders[0] as LineCollider).V1 = Position + m_Direction * 111;
+            (m_Colliders[0] as LineCollider).V2 = Position - m_Direction * 111;
 
 
         }

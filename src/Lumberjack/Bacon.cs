@@ -35,7 +35,7 @@ namespace Lumberjack
             CircleCollider c = new CircleCollider();
             // Collider sits 32 px below the position, radius 32; Update repeats the offset each
             // frame.
-            c.Center = Position + new Vector2(0, 1 * 32);
+            c.Center = Position + new Vector2(0, 32);
             c.Radius = 32;
             m_Colliders.Add(c);
 
@@ -62,7 +62,7 @@ namespace Lumberjack
             if (!m_Initialized || ToBeRemoved)
                 return;
 
-            (m_Colliders[0] as CircleCollider).Center = Position + new Vector2(0, 1 * 32);
+            (m_Colliders[0] as CircleCollider).Center = Position + new Vector2(0, 32);
 
         }
 

@@ -71,8 +71,8 @@ namespace Lumberjack
             if (!m_Initialized || !m_Active)
                 return;
 
-            ((m_Colliders[0] as LineCollider)).V1 = Position + new Vector2(-68, 0);
-            ((m_Colliders[0] as LineCollider)).V2 = Position + new Vector2(28, 0);
+            (m_Colliders[0] as LineCollider).V1 = Position + new Vector2(-68, 0);
+            (m_Colliders[0] as LineCollider).V2 = Position + new Vector2(28, 0);
         }
 
         public override void Draw(GameTime gameTime, SpriteBatch spriteBatch)
