@@ -6,6 +6,8 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 
+using GameStateManagement;
+
 namespace Lumberjack
 {
     /// <summary>
@@ -151,7 +153,7 @@ namespace Lumberjack
             // Recounted every frame. Draw uses only this count: the join prompt for slot i appears
             // when more than i pads are connected, whichever pads they are.
             connectedControllerCount = 0;
-            for (int i = 0; i < 4; i++ )
+            for (int i = 0; i < InputState.MaxInputs; i++ )
             {
                 if ( GamePad.GetCapabilities ( (PlayerIndex)i ).IsConnected )
                 {

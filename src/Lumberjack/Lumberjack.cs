@@ -168,7 +168,7 @@ namespace Lumberjack
         /// </summary>
         bool CheckForAnyControllers ()
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < InputState.MaxInputs; i++)
             {
                 if(GamePad.GetCapabilities((PlayerIndex)i).IsConnected)
                     return true;

@@ -4,6 +4,8 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 
+using GameStateManagement;
+
 namespace Lumberjack
 {
     /// <summary>
@@ -21,7 +23,7 @@ namespace Lumberjack
             // already running stops at once; queued events are not advanced meanwhile.
             if(!Globals.RUMBLE_ACTIVE)
             {
-                for(int a = 0; a < 4; a++)
+                for(int a = 0; a < InputState.MaxInputs; a++)
                 {
                     if(GamePad.GetCapabilities((PlayerIndex)a).IsConnected)
                         GamePad.SetVibration((PlayerIndex)a, 0.0f, 0.0f);
