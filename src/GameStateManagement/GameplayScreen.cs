@@ -234,9 +234,9 @@ namespace GameStateManagement
 
             // Gradually fade in or out depending on whether we are covered by the pause screen.
             if (coveredByOtherScreen)
-                pauseAlpha = (float)Math.Min(pauseAlpha + 1f / 32, 1);
+                pauseAlpha = Math.Min(pauseAlpha + 1f / 32, 1);
             else
-                pauseAlpha = (float)Math.Max(pauseAlpha - 1f / 32, 0);
+                pauseAlpha = Math.Max(pauseAlpha - 1f / 32, 0);
                 
 
             if (IsActive)
@@ -1332,7 +1332,7 @@ namespace GameStateManagement
 
                         // Nullable arithmetic. With one starting player this is just
                         // ControllingPlayer.
-                        Player newPlayer = new Player(((PlayerIndex?)ControllingPlayer + i));
+                        Player newPlayer = new Player(ControllingPlayer + i);
                         newPlayer.OrderInPlayerList = i;
 
                         newPlayer.Init();
@@ -1391,7 +1391,7 @@ namespace GameStateManagement
                     {
                         PlayerStart p = m_Level.PlayerStarts[0];
 
-                        Player newPlayer = new Player(((PlayerIndex?)playerIndices[i]));
+                        Player newPlayer = new Player(playerIndices[i]);
                         newPlayer.OrderInPlayerList = i;
 
                         newPlayer.Init();
@@ -1437,7 +1437,7 @@ namespace GameStateManagement
 
         void AddNewPlayer(PlayerIndex player)
         {
-            Player newPlayer = new Player(((PlayerIndex?)player));
+            Player newPlayer = new Player(player);
             newPlayer.OrderInPlayerList = m_Players.Count;
 
             newPlayer.Init();
@@ -1475,7 +1475,7 @@ namespace GameStateManagement
         {
             for (int i = 0; i < m_Players.Count; ++i)
             {
-                if (m_Players[i].PlayerIndex == (PlayerIndex)player)
+                if (m_Players[i].PlayerIndex == player)
                 {
                     // The player is flagged so the scene drops it, and taken out of the list. Its
                     // HUD slot is cleared below.
