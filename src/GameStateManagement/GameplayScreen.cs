@@ -336,11 +336,11 @@ namespace GameStateManagement
                     // Shown when no signed-in gamer is found for this controller.
                     String playerName = "P1";
 
-                    foreach (SignedInGamer player in Gamer.SignedInGamers)
+                    foreach (SignedInGamer gamer in Gamer.SignedInGamers)
                     {
-                        if (player.PlayerIndex == playerIndex)
+                        if (gamer.PlayerIndex == playerIndex)
                         {
-                            playerName = player.Gamertag;
+                            playerName = gamer.Gamertag;
                             break;
                         }
                     }
@@ -431,7 +431,7 @@ namespace GameStateManagement
                             }
                         }
 
-                        PlayerIndex playerInGame;
+                        PlayerIndex playerIndex;
                         // Controllers with no player may only join, by pressing Start. Controllers
                         // with a player get leave, disconnect and restart handling in the else
                         // branch.
@@ -439,7 +439,7 @@ namespace GameStateManagement
                         {
                             // Joining needs a signed-in profile on that controller. Otherwise the
                             // sign-in guide is shown, and failures there are ignored.
-                            if (input.IsNewButtonPress(Buttons.Start, (PlayerIndex)i, out playerInGame) && !m_AllPlayersDead)
+                            if (input.IsNewButtonPress(Buttons.Start, (PlayerIndex)i, out playerIndex) && !m_AllPlayersDead)
                             {
                                 bool signedIn = false;
                                 for (int k = 0; k < Gamer.SignedInGamers.Count; ++k)
@@ -470,7 +470,7 @@ namespace GameStateManagement
                         }
                         else
                         {
-                            if (input.IsNewButtonPress(Buttons.Back, (PlayerIndex)i, out playerInGame))
+                            if (input.IsNewButtonPress(Buttons.Back, (PlayerIndex)i, out playerIndex))
                             {
                                 // Back from the controlling player, or from the last player,
                                 // pauses instead of leaving.
@@ -486,18 +486,18 @@ namespace GameStateManagement
 
                             if (!Globals.PC_CONTROLS)
                             {
-                                bool privilege = false;
+                                bool signedIn = false;
                                 for (int k = 0; k < Gamer.SignedInGamers.Count; ++k)
                                 {
                                     if ((int)Gamer.SignedInGamers[k].PlayerIndex == i)
                                     {
-                                        privilege = true;
+                                        signedIn = true;
                                         break;
                                     }
                                 }
                                 // On console, a player is dropped when their pad disconnects or
                                 // the profile on that controller is no longer signed in.
-                                if (GamePad.GetState((PlayerIndex)i).IsConnected == false || privilege == false)
+                                if (GamePad.GetState((PlayerIndex)i).IsConnected == false || signedIn == false)
                                 {
                                     RemovePlayer((PlayerIndex)i);
                                 }
@@ -505,7 +505,7 @@ namespace GameStateManagement
                             if (m_AllPlayersDead)
                             {
                                 // Space is read from the controlling player regardless of i.
-                                if (input.IsNewButtonPress(Buttons.A, (PlayerIndex)i, out playerInGame) || input.IsNewKeyPress(Keys.Space, ControllingPlayer, out playerInGame))
+                                if (input.IsNewButtonPress(Buttons.A, (PlayerIndex)i, out playerIndex) || input.IsNewKeyPress(Keys.Space, ControllingPlayer, out playerIndex))
                                 {
                                     RestartLevel();
                                 }
@@ -1023,22 +1023,22 @@ namespace GameStateManagement
             {
                 if (ScreenManager.SceneManager.SceneObjects[i] is Enemy)
                 {
-                    Enemy t = (Enemy)ScreenManager.SceneManager.SceneObjects[i];
+                    Enemy enemy = (Enemy)ScreenManager.SceneManager.SceneObjects[i];
 
                    
 
-                    if (!t.Dropping)
+                    if (!enemy.Dropping)
                     {
                         // Enemies are kept inside the first top and bottom limits, with a
                         // two-radius margin under the top. Dropping enemies are exempt so they can
                         // fall in from above.
-                        if (t.Position.Y - (t.m_Colliders[0] as CircleCollider).Radius*2 < m_TopLimits[0].Y)
+                        if (enemy.Position.Y - (enemy.m_Colliders[0] as CircleCollider).Radius*2 < m_TopLimits[0].Y)
                         {
-                            t.Position = new Vector2(t.Position.X, m_TopLimits[0].Y + (t.m_Colliders[0] as CircleCollider).Radius * 2);
+                            enemy.Position = new Vector2(enemy.Position.X, m_TopLimits[0].Y + (enemy.m_Colliders[0] as CircleCollider).Radius * 2);
                         }
-                        else if (t.Position.Y > m_BottomLimits[0].Y)
+                        else if (enemy.Position.Y > m_BottomLimits[0].Y)
                         {
-                            t.Position = new Vector2(t.Position.X, m_BottomLimits[0].Y);
+                            enemy.Position = new Vector2(enemy.Position.X, m_BottomLimits[0].Y);
                         }
                     }
                     
@@ -1051,29 +1051,29 @@ namespace GameStateManagement
                         // Only attacking enemies hurt through their collider 1. Porcupines and
                         // Sawbots hurt on body contact, then disable all their colliders so the
                         // contact lands once.
-                        if (t.m_Colliders[0].IsColliding && t.m_Colliders[0].IsCollidingWith(m_Players[j].m_Colliders[2].ColliderID))
+                        if (enemy.m_Colliders[0].IsColliding && enemy.m_Colliders[0].IsCollidingWith(m_Players[j].m_Colliders[2].ColliderID))
                         {
-                            t.Damage(m_Players[j].CurrentDamage(true));
+                            enemy.Damage(m_Players[j].CurrentDamage(true));
                         }
 
-                        if (t.CurrentState == EnemyState.Attacking)
+                        if (enemy.CurrentState == EnemyState.Attacking)
                         {
-                            if (t.m_Colliders[1].IsColliding && t.m_Colliders[1].IsCollidingWith(m_Players[j].m_Colliders[1].ColliderID))
+                            if (enemy.m_Colliders[1].IsColliding && enemy.m_Colliders[1].IsCollidingWith(m_Players[j].m_Colliders[1].ColliderID))
                             {
-                                m_Players[j].Damage(t.CurrentDamage);
+                                m_Players[j].Damage(enemy.CurrentDamage);
                             }
                         }
                         else
                         {
-                            if (t.Type == EnemyType.Porcupine || t.Type == EnemyType.Sawbot)
+                            if (enemy.Type == EnemyType.Porcupine || enemy.Type == EnemyType.Sawbot)
                             {
-                                if (t.m_Colliders[0].IsColliding && t.m_Colliders[0].IsCollidingWith(m_Players[j].m_Colliders[0].ColliderID))
+                                if (enemy.m_Colliders[0].IsColliding && enemy.m_Colliders[0].IsCollidingWith(m_Players[j].m_Colliders[0].ColliderID))
                                 {
-                                    m_Players[j].Damage(t.CurrentDamage);
+                                    m_Players[j].Damage(enemy.CurrentDamage);
 
-                                    for (int l = 0; l < t.m_Colliders.Count; ++l)
+                                    for (int l = 0; l < enemy.m_Colliders.Count; ++l)
                                     {
-                                        t.m_Colliders[l].Active = false;
+                                        enemy.m_Colliders[l].Active = false;
                                     }
                                 }
                             }
@@ -1081,16 +1081,16 @@ namespace GameStateManagement
 
                         // Each enemy chases the nearest living player, or the nearest player of
                         // all when everyone is dead. With no players it targets Vector2.Zero.
-                        if ((m_Players[j].CurrentState != PlayerState.Dead && Vector2.Distance(m_Players[j].Position, t.Position) < distance) || (m_AllPlayersDead && Vector2.Distance(m_Players[j].Position, t.Position) < distance))
+                        if ((m_Players[j].CurrentState != PlayerState.Dead && Vector2.Distance(m_Players[j].Position, enemy.Position) < distance) || (m_AllPlayersDead && Vector2.Distance(m_Players[j].Position, enemy.Position) < distance))
                         {
-                            distance = Vector2.Distance(m_Players[j].Position, t.Position);
+                            distance = Vector2.Distance(m_Players[j].Position, enemy.Position);
                             targetLocation = m_Players[j].Position;
                         }
 
                         
                     }
 
-                    t.SetTarget(targetLocation);
+                    enemy.SetTarget(targetLocation);
 
                 }
             }
@@ -1435,9 +1435,9 @@ namespace GameStateManagement
             }
         }
 
-        void AddNewPlayer(PlayerIndex player)
+        void AddNewPlayer(PlayerIndex playerIndex)
         {
-            Player newPlayer = new Player(player);
+            Player newPlayer = new Player(playerIndex);
             newPlayer.OrderInPlayerList = m_Players.Count;
 
             newPlayer.Init();
@@ -1471,11 +1471,11 @@ namespace GameStateManagement
             }
         }
 
-        void RemovePlayer(PlayerIndex player)
+        void RemovePlayer(PlayerIndex playerIndex)
         {
             for (int i = 0; i < m_Players.Count; ++i)
             {
-                if (m_Players[i].PlayerIndex == player)
+                if (m_Players[i].PlayerIndex == playerIndex)
                 {
                     // The player is flagged so the scene drops it, and taken out of the list. Its
                     // HUD slot is cleared below.
@@ -1488,7 +1488,7 @@ namespace GameStateManagement
 
             for (int i = 0; i < m_HUD.PlayerIndices.Length; ++i)
             {
-                if (m_HUD.PlayerIndices[i] == player)
+                if (m_HUD.PlayerIndices[i] == playerIndex)
                 {
                     m_HUD.PlayerIndices[i] = null;
                 }
