@@ -415,7 +415,7 @@ namespace GameStateManagement
                 try
                 {
 
-                    for (int i = 0; i < 4; ++i)
+                    for (int i = 0; i < InputState.MaxInputs; ++i)
                     {
                         int j;
                         for (j = 0; j < m_Players.Count; ++j)
