@@ -307,9 +307,7 @@ namespace GameStateManagement
         {
             // ScrollWheelValue is cumulative, so the difference gives only this Update's
             // scrolling. The result is negative when scrolling down.
-            float delta = CurrentMouseState.ScrollWheelValue - LastMouseState.ScrollWheelValue;
-
-            return delta;
+            return CurrentMouseState.ScrollWheelValue - LastMouseState.ScrollWheelValue;
         }
     }
 }
