@@ -175,7 +175,6 @@ namespace GameStateManagement
         
         public bool IsMenuUp(PlayerIndex? controllingPlayer)
         {
-            PlayerIndex _;
             return IsNewKeyPress(Keys.Up, controllingPlayer, out _) ||
                    IsNewButtonPress(Buttons.DPadUp, controllingPlayer, out _) ||
                    IsNewButtonPress(Buttons.LeftThumbstickUp, controllingPlayer, out _);
@@ -183,7 +182,6 @@ namespace GameStateManagement
         
         public bool IsMenuDown(PlayerIndex? controllingPlayer)
         {
-            PlayerIndex _;
             return IsNewKeyPress(Keys.Down, controllingPlayer, out _) ||
                    IsNewButtonPress(Buttons.DPadDown, controllingPlayer, out _) ||
                    IsNewButtonPress(Buttons.LeftThumbstickDown, controllingPlayer, out _);
@@ -191,7 +189,6 @@ namespace GameStateManagement
         
         public bool IsMenuLeft(PlayerIndex? controllingPlayer)
         {
-            PlayerIndex _;
             return IsNewKeyPress(Keys.Left, controllingPlayer, out _) ||
                    IsNewButtonPress(Buttons.DPadLeft, controllingPlayer, out _) ||
                    IsNewButtonPress(Buttons.LeftThumbstickLeft, controllingPlayer, out _);
@@ -199,7 +196,6 @@ namespace GameStateManagement
         
         public bool IsMenuRight(PlayerIndex? controllingPlayer)
         {
-            PlayerIndex _;
             return IsNewKeyPress(Keys.Right, controllingPlayer, out _) ||
                    IsNewButtonPress(Buttons.DPadRight, controllingPlayer, out _) ||
                    IsNewButtonPress(Buttons.LeftThumbstickRight, controllingPlayer, out _);
@@ -207,7 +203,6 @@ namespace GameStateManagement
         
         public bool IsPauseGame(PlayerIndex? controllingPlayer)
         {
-            PlayerIndex _;
             return IsNewKeyPress(Keys.Escape, controllingPlayer, out _) ||
                    IsNewButtonPress(Buttons.Start, controllingPlayer, out _);
         }
