@@ -73,7 +73,7 @@ namespace GameStateManagement
 			screenManager.AddScreen( loadingScreen, controllingPlayer );
 			// Shared static texture for every loading screen. Draw expects Load to have run first,
 			// because the constructor is private.
-			tex = screenManager.Game.Content.Load<Texture2D>( "Textures/Actors/Player/red/base_idle_sheet" );
+			playerIdleSheet = screenManager.Game.Content.Load<Texture2D>( "Textures/Actors/Player/red/base_idle_sheet" );
 		}
 
 		#endregion
@@ -109,7 +109,7 @@ namespace GameStateManagement
 			}
 		}
 
-		static Texture2D tex;
+		static Texture2D playerIdleSheet;
 
 		/// <summary>
 		/// Draws the loading screen.
@@ -157,7 +157,7 @@ namespace GameStateManagement
 				// Draw the text.
 				spriteBatch.Begin();
 				spriteBatch.Draw( ScreenManager.BlankTexture, Globals.SCREEN_RECT, Color.Black );
-				spriteBatch.Draw( tex, new Vector2( Globals.SCREEN_WIDTH, Globals.SCREEN_HEIGHT ) * 0.5f, new Rectangle( 0, 0, 384, 384 ), Color.White, 0.0f, new Vector2( 190.0f, 345.0f ), 1.0f, SpriteEffects.None, 0.0f );
+				spriteBatch.Draw( playerIdleSheet, new Vector2( Globals.SCREEN_WIDTH, Globals.SCREEN_HEIGHT ) * 0.5f, new Rectangle( 0, 0, 384, 384 ), Color.White, 0.0f, new Vector2( 190.0f, 345.0f ), 1.0f, SpriteEffects.None, 0.0f );
 				spriteBatch.DrawString(font, message, textPosition, color);
 				spriteBatch.End();
 			}
