@@ -19,7 +19,7 @@ namespace GameStateManagement
     class MainMenuScreen : MenuScreen
     {
         private ContentManager content;
-        bool m_ScreenManagerSet;
+        bool m_SceneManagerCleared;
         bool m_FirstEntryUpdate;
 
         Vector2 m_NodeRightPosition;
@@ -86,7 +86,7 @@ namespace GameStateManagement
             MenuEntries.Add(aboutMenuEntry);
             MenuEntries.Add(exitMenuEntry);
 
-            m_ScreenManagerSet = false;
+            m_SceneManagerCleared = false;
             m_FirstEntryUpdate = true;
 
             sparkleTriggered = false;
@@ -178,13 +178,13 @@ namespace GameStateManagement
             }
 
             // clear the scene manager
-            if (!m_ScreenManagerSet)
+            if (!m_SceneManagerCleared)
             {
                 // The scene manager may not exist yet on early frames. It is cleared exactly once,
                 // on the first Update where it does.
                 if (ScreenManager.SceneManager != null)
                 {
-                    m_ScreenManagerSet = true;
+                    m_SceneManagerCleared = true;
 
                     ScreenManager.SceneManager.Clear();
                 }

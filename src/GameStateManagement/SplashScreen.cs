@@ -22,7 +22,7 @@ namespace GameStateManagement
 		ContentManager content;
 		
 		// Title
-		bool m_ScreenManagerSet;
+		bool m_SceneManagerCleared;
 
 		// Input
 		GamePadState state;
@@ -55,7 +55,7 @@ namespace GameStateManagement
 		/// </summary>
 		public SplashScreen( ) : base("Main Menu")
 		{
-			m_ScreenManagerSet = false;
+			m_SceneManagerCleared = false;
 
 			// Logo transition
 			logoTime = 2.0f;
@@ -112,9 +112,9 @@ namespace GameStateManagement
 			sinetracker = (float)gameTime.TotalGameTime.TotalSeconds * 3.0f;
 
 			// Register our scenemanager for the menu.
-			if( !m_ScreenManagerSet && ScreenManager.SceneManager != null )
+			if( !m_SceneManagerCleared && ScreenManager.SceneManager != null )
 			{
-				m_ScreenManagerSet = true;
+				m_SceneManagerCleared = true;
 				// Done once, on the first frame a scene manager exists, so the title draws over an
 				// empty scene.
 				ScreenManager.SceneManager.Clear( );
