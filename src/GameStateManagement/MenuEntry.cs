@@ -239,11 +239,11 @@ namespace GameStateManagement
         /// The override is used only when it is non-zero and the caller asks for it; otherwise the
         /// font's line spacing is returned.
         /// </summary>
-        public virtual int GetHeight(GameScreen screen, bool overriddenHeight)
+        public virtual int GetHeight(GameScreen screen, bool useOverrideHeight)
         {
             if (overrideHeight != 0.0f)
             {
-                if (overriddenHeight)
+                if (useOverrideHeight)
                 {
                     return (int)this.overrideHeight;
                 }
@@ -256,11 +256,11 @@ namespace GameStateManagement
         /// <summary>
         /// As with GetHeight, a zero override width falls back to the measured width of the text.
         /// </summary>
-        public virtual int GetWidth(GameScreen screen, bool overriddenWidth)
+        public virtual int GetWidth(GameScreen screen, bool useOverrideWidth)
         {
             if (overrideWidth != 0.0f)
             {
-                if (overriddenWidth)
+                if (useOverrideWidth)
                 {
                     return (int)this.overrideWidth;
                 }

@@ -112,26 +112,26 @@ namespace GameStateManagement
                 // The gamepad path has no hover, so any old mouse selection is cleared.
                 selectedEntry = -1;
 
-                PlayerIndex playerIndex2;
+                PlayerIndex playerIndex;
 
                 // We pass in our ControllingPlayer, which may either be null (to
                 // accept input from any player) or a specific index. If we pass a null
                 // controlling player, the InputState helper returns to us which player
                 // actually provided the input. We pass that through to our Accepted and
                 // Cancelled events, so they can tell which player triggered them.
-                if (input.IsMenuSelect(ControllingPlayer, out playerIndex2))
+                if (input.IsMenuSelect(ControllingPlayer, out playerIndex))
                 {
                     if (Accepted != null)
-                        Accepted(this, new PlayerIndexEventArgs(playerIndex2));
+                        Accepted(this, new PlayerIndexEventArgs(playerIndex));
                     // Drops the Yes label onto its shadow so it looks pressed while the screen
                     // fades out.
                     yesOffset = Vector2.Zero;
                     ExitScreen();
                 }
-                else if (input.IsMenuCancel(ControllingPlayer, out playerIndex2))
+                else if (input.IsMenuCancel(ControllingPlayer, out playerIndex))
                 {
                     if (Cancelled != null)
-                        Cancelled(this, new PlayerIndexEventArgs(playerIndex2));
+                        Cancelled(this, new PlayerIndexEventArgs(playerIndex));
                     noOffset = Vector2.Zero;
                     ExitScreen();
                 }
