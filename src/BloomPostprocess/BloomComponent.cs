@@ -180,7 +180,7 @@ namespace BloomPostprocess
 
             // Pass 2: draw from rendertarget 1 into rendertarget 2,
             // using a shader to apply a horizontal gaussian blur filter.
-            SetBlurEffectParameters(1.0f / (float)renderTarget1.Width, 0);
+            SetBlurEffectParameters(1.0f / renderTarget1.Width, 0);
 
             DrawFullscreenQuad(renderTarget1, renderTarget2,
                                gaussianBlurEffect,
@@ -188,7 +188,7 @@ namespace BloomPostprocess
 
             // Pass 3: draw from rendertarget 2 back into rendertarget 1,
             // using a shader to apply a vertical gaussian blur filter.
-            SetBlurEffectParameters(0, 1.0f / (float)renderTarget1.Height);
+            SetBlurEffectParameters(0, 1.0f / renderTarget1.Height);
 
             DrawFullscreenQuad(renderTarget2, renderTarget1,
                                gaussianBlurEffect,

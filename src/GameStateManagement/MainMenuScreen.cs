@@ -254,7 +254,7 @@ namespace GameStateManagement
             // Make the menu slide into place during transitions, using a
             // power curve to make things look more interesting (this makes
             // the movement slow down as it nears the end).
-            float transitionOffset = (float)Math.Pow((double)TransitionPosition, 2.0d);
+            float transitionOffset = (float)Math.Pow(TransitionPosition, 2.0d);
 
             // Entries stack downward from Y 360, each placed 1.5 times the previous entry's height
             // below it.
@@ -357,7 +357,7 @@ namespace GameStateManagement
                     Vector2 origin = new Vector2(86, 78);
                     // The same value drives rotation and opacity; the sparkle turns about the
                     // point (86, 78) of its texture.
-                    spriteBatch.Draw(sparkle, sparklePosition, null, Color.White * sparkleAngle * 4, (float)sparkleAngle, origin, 1.0f, SpriteEffects.None, 0.0f);
+                    spriteBatch.Draw(sparkle, sparklePosition, null, Color.White * sparkleAngle * 4, sparkleAngle, origin, 1.0f, SpriteEffects.None, 0.0f);
                 }
             }
 

@@ -186,15 +186,15 @@ namespace GameStateManagement
 
             // These positions only feed mouse hit-testing; the labels are drawn below at their own
             // offsets. Move both together or the hover area drifts off the label.
-            menuEntries[0].Position = new Vector2((float)backgroundRectangle.Center.X, (float)backgroundRectangle.Center.Y) + new Vector2(-145, 35);
-            menuEntries[1].Position = new Vector2((float)backgroundRectangle.Center.X, (float)backgroundRectangle.Center.Y) + new Vector2(117, 35);
+            menuEntries[0].Position = new Vector2(backgroundRectangle.Center.X, backgroundRectangle.Center.Y) + new Vector2(-145, 35);
+            menuEntries[1].Position = new Vector2(backgroundRectangle.Center.X, backgroundRectangle.Center.Y) + new Vector2(117, 35);
                     
             if (!Lumberjack.Globals.PC_CONTROLS)
             {
                     // Origin (16,16) centres each 32 px icon. At scale 1.65 the icon is about 53
                     // px across.
-                    spriteBatch.Draw(base.ScreenManager.AButton, new Vector2((float)backgroundRectangle.Center.X, (float)backgroundRectangle.Center.Y) + new Vector2(-198, 32), null, Color.White * TransitionAlpha, 0f, new Vector2(16, 16), 1.65f, 0, 0.0f);
-                    spriteBatch.Draw(base.ScreenManager.BButton, new Vector2((float)backgroundRectangle.Center.X, (float)backgroundRectangle.Center.Y) + new Vector2(50, 32), null, Color.White * TransitionAlpha, 0f, new Vector2(16, 16), 1.65f, 0, 0.0f);
+                    spriteBatch.Draw(base.ScreenManager.AButton, new Vector2(backgroundRectangle.Center.X, backgroundRectangle.Center.Y) + new Vector2(-198, 32), null, Color.White * TransitionAlpha, 0f, new Vector2(16, 16), 1.65f, 0, 0.0f);
+                    spriteBatch.Draw(base.ScreenManager.BButton, new Vector2(backgroundRectangle.Center.X, backgroundRectangle.Center.Y) + new Vector2(50, 32), null, Color.White * TransitionAlpha, 0f, new Vector2(16, 16), 1.65f, 0, 0.0f);
             }
 
 
@@ -214,11 +214,11 @@ namespace GameStateManagement
                 }
             }
 
-            spriteBatch.DrawString(base.ScreenManager.Font, "Yes", new Vector2((float)backgroundRectangle.Center.X, (float)backgroundRectangle.Center.Y) + new Vector2(-160, 22), new Color(128, 128, 128) * TransitionAlpha, 0, Vector2.Zero, .75f * scaleYes, 0, 0);
-            spriteBatch.DrawString(base.ScreenManager.Font, "Yes", new Vector2((float)backgroundRectangle.Center.X, (float)backgroundRectangle.Center.Y) + new Vector2(-160, 22) + yesOffset, Color.Black * TransitionAlpha, 0, Vector2.Zero, .75f * scaleYes, 0, 0);
+            spriteBatch.DrawString(base.ScreenManager.Font, "Yes", new Vector2(backgroundRectangle.Center.X, backgroundRectangle.Center.Y) + new Vector2(-160, 22), new Color(128, 128, 128) * TransitionAlpha, 0, Vector2.Zero, .75f * scaleYes, 0, 0);
+            spriteBatch.DrawString(base.ScreenManager.Font, "Yes", new Vector2(backgroundRectangle.Center.X, backgroundRectangle.Center.Y) + new Vector2(-160, 22) + yesOffset, Color.Black * TransitionAlpha, 0, Vector2.Zero, .75f * scaleYes, 0, 0);
 
-            spriteBatch.DrawString(base.ScreenManager.Font, "No", new Vector2((float)backgroundRectangle.Center.X, (float)backgroundRectangle.Center.Y) + new Vector2(92, 22), new Color(128, 128, 128) * TransitionAlpha, 0, Vector2.Zero, .75f * scaleNo, 0, 0);
-            spriteBatch.DrawString(base.ScreenManager.Font, "No", new Vector2((float)backgroundRectangle.Center.X, (float)backgroundRectangle.Center.Y) + new Vector2(92, 22) + noOffset, Color.Black * TransitionAlpha, 0, Vector2.Zero, .75f * scaleNo, 0, 0);
+            spriteBatch.DrawString(base.ScreenManager.Font, "No", new Vector2(backgroundRectangle.Center.X, backgroundRectangle.Center.Y) + new Vector2(92, 22), new Color(128, 128, 128) * TransitionAlpha, 0, Vector2.Zero, .75f * scaleNo, 0, 0);
+            spriteBatch.DrawString(base.ScreenManager.Font, "No", new Vector2(backgroundRectangle.Center.X, backgroundRectangle.Center.Y) + new Vector2(92, 22) + noOffset, Color.Black * TransitionAlpha, 0, Vector2.Zero, .75f * scaleNo, 0, 0);
             spriteBatch.End();
                 
         }
