@@ -93,9 +93,7 @@ namespace GameStateManagement
         /// </summary>
         public override void Draw(GameTime gameTime)
         {
-            GraphicsDevice graphics = ScreenManager.GraphicsDevice;
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
-            SpriteFont font = ScreenManager.Font;
 
             // The scene is drawn first so the logos and credits appear over it.
             ScreenManager.SceneManager.Draw(spriteBatch, gameTime, false);
@@ -113,8 +111,6 @@ namespace GameStateManagement
             spriteBatch.Draw(ScreenManager.BButton, new Vector2(1000, 584), null, Color.White * TransitionAlpha, 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 0.0f);
             spriteBatch.DrawString(ScreenManager.Font, "Back", new Vector2(1040, 590), Color.White * TransitionAlpha, 0.00f, Vector2.Zero, 0.5f, SpriteEffects.None, 0.0f);
 
-
-            double transitionPullout = Math.Pow((double)TransitionPosition, 2);
             spriteBatch.End();
         }
 

@@ -163,8 +163,6 @@ namespace GameStateManagement
             {
                 Color color = Color.White;
 
-                double time = gameTime.TotalGameTime.TotalSeconds;
-
                 float pulsate = 0.0f;
 
                 // An unselected entry may still be fading out, so its size keeps shrinking back
@@ -190,8 +188,6 @@ namespace GameStateManagement
             else
             {
                 Color color = this.color;
-                double time = gameTime.TotalGameTime.TotalSeconds;
-
                 float pulsate = 0.0f;
                 float scale = 1 + pulsate + 0.05f * selectionFade;
                 scale *= this.scale;
