@@ -68,7 +68,7 @@ namespace GameStateManagement
 			// hold.
 			logoFadeSpeed = 0.8f;
 			sinetracker = 0f;
-			prev = new GamePadState[4];
+			prev = new GamePadState[InputState.MaxInputs];
 		}
 
 		#endregion
@@ -227,7 +227,7 @@ namespace GameStateManagement
 		/// </summary>
 		protected int DetectInput()
 		{
-			for( int i = 0; i < 4; i++ )
+			for( int i = 0; i < InputState.MaxInputs; i++ )
 			{
 				state = GamePad.GetState( (PlayerIndex)i );
 
