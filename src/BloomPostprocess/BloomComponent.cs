@@ -2,13 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-#if NETFX_CORE
-using SpriteBatch = Microsoft.Xna.Framework.Graphics.BatchedSpriteRenderer;
-#else
-using SpriteBatch = Microsoft.Xna.Framework.Graphics.SpriteBatch;
-#endif
-
-
 namespace BloomPostprocess
 {
     /// <summary>
