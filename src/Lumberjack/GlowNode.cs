@@ -11,9 +11,9 @@ namespace Lumberjack
     /// </summary>
     public class GlowNode
     {
-        public Vector2 p;
-        public Vector2 v;
-        public float a;
+        public Vector2 position;
+        public Vector2 velocity;
+        public float alpha;
         public int state;
         public float scale;
 

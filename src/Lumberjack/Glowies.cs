@@ -113,14 +113,14 @@ namespace Lumberjack
                 GlowNode n = new GlowNode();
                 // Positions are drawn as whole numbers within the bounds, so nodes start on
                 // integer coordinates even though they move in fractions later.
-                n.p = new Vector2(Globals.RandIntRange(left, right), Globals.RandIntRange(top, bottom));
+                n.position = new Vector2(Globals.RandIntRange(left, right), Globals.RandIntRange(top, bottom));
                 // Each axis speed lies in [-0.25, 0.25] per frame, so a node's speed stays at most
                 // about 0.35 (0.25 times the square root of 2).
-                n.v = new Vector2(Globals.RandFloatRange(-0.25f, 0.25f), Globals.RandFloatRange(-0.25f, 0.25f));
+                n.velocity = new Vector2(Globals.RandFloatRange(-0.25f, 0.25f), Globals.RandFloatRange(-0.25f, 0.25f));
                 // Nodes start fully transparent in the fade-in state, so none of them pops into
                 // view on the first frame.
-                n.a = 0.0f;
-                n.scale = n.v.Length();
+                n.alpha = 0.0f;
+                n.scale = n.velocity.Length();
                 n.state = 0;
                 m_Nodes.Add(n);
             }
@@ -153,17 +153,17 @@ namespace Lumberjack
             {
                 // Motion is applied per frame, not scaled by elapsed time, so drift speed depends
                 // on frame rate while fading does not.
-                m_Nodes[i].p += m_Nodes[i].v;
+                m_Nodes[i].position += m_Nodes[i].velocity;
 
                 switch (m_Nodes[i].state)
                 {
                     case 0: // fade in
                         // Fading runs at one unit of alpha per second, so a full fade-in takes
                         // about one second of game time.
-                        m_Nodes[i].a += 1.0f * (float)gameTime.ElapsedGameTime.TotalSeconds;
-                        if (m_Nodes[i].a >= 1.0f)
+                        m_Nodes[i].alpha += 1.0f * (float)gameTime.ElapsedGameTime.TotalSeconds;
+                        if (m_Nodes[i].alpha >= 1.0f)
                         {
-                            m_Nodes[i].a = 1.0f;
+                            m_Nodes[i].alpha = 1.0f;
                             m_Nodes[i].state = 1;
                         }
                         break;
@@ -178,8 +178,8 @@ namespace Lumberjack
                         break;
 
                     case 2: // fade out
-                        m_Nodes[i].a -= 1.0f * (float)gameTime.ElapsedGameTime.TotalSeconds;
-                        if (m_Nodes[i].a <= 0.0f)
+                        m_Nodes[i].alpha -= 1.0f * (float)gameTime.ElapsedGameTime.TotalSeconds;
+                        if (m_Nodes[i].alpha <= 0.0f)
                         {
                             // Alpha is not clamped here and can dip slightly below zero; the check
                             // below treats anything under 0.01 as invisible.
@@ -190,27 +190,27 @@ namespace Lumberjack
 
                 // Exact equality holds only after the fade-in clamp sets alpha to 1, so this
                 // branch applies only to fully visible nodes.
-                if (m_Nodes[i].a == 1.0f)
+                if (m_Nodes[i].alpha == 1.0f)
                 {// start dying out once out of bounds
                     // The bottom edge is not tested, so a visible node can drift below Bottom
                     // until its random fade-out begins.
-                    if ((m_Nodes[i].p.X > right) || (m_Nodes[i].p.X < left) || (m_Nodes[i].p.Y < top))
+                    if ((m_Nodes[i].position.X > right) || (m_Nodes[i].position.X < left) || (m_Nodes[i].position.Y < top))
                     {
                         m_Nodes[i].state = 2;
                     }
                 }
-                else if (m_Nodes[i].a < 0.01f)
+                else if (m_Nodes[i].alpha < 0.01f)
                 {// flip the vector
                     // Reversal happens only while a node is invisible, so a change of direction is
                     // never seen on screen.
-                    if ((m_Nodes[i].p.X > right) || (m_Nodes[i].p.X < left))
+                    if ((m_Nodes[i].position.X > right) || (m_Nodes[i].position.X < left))
                     {
-                        m_Nodes[i].v.X *= -1.0f;
+                        m_Nodes[i].velocity.X *= -1.0f;
                     }
 
-                    if ((m_Nodes[i].p.Y < top) || (m_Nodes[i].p.Y > bottom))
+                    if ((m_Nodes[i].position.Y < top) || (m_Nodes[i].position.Y > bottom))
                     {
-                        m_Nodes[i].v.Y *= -1.0f;
+                        m_Nodes[i].velocity.Y *= -1.0f;
                     }
 
                     // A node that is invisible but still in bounds also goes back to fade-in, so
@@ -241,19 +241,19 @@ namespace Lumberjack
 
                 // Faster nodes get a larger layer offset, so speed doubles as depth; for example a
                 // speed of 0.2 gives an offset of 0.8.
-                float scale = 4.0f * m_Nodes[i].v.Length();
+                float scale = 4.0f * m_Nodes[i].velocity.Length();
                 Vector2 parallaxOffset = SceneManager.Camera.GetParallaxOffset(Position, Layer + scale);
                 float newLayer = Layer + scale;
                 // This maps the layer range [-1, 1] onto the [0, 1] depth range that SpriteBatch
                 // accepts.
                 newLayer = (newLayer + 1.0f) / 2.0f;
 
-                drawRect.X = (int)(m_Nodes[i].p.X - 1.0f + parallaxOffset.X);
-                drawRect.Y = (int)(m_Nodes[i].p.Y - 1.0f + parallaxOffset.Y);
+                drawRect.X = (int)(m_Nodes[i].position.X - 1.0f + parallaxOffset.X);
+                drawRect.Y = (int)(m_Nodes[i].position.Y - 1.0f + parallaxOffset.Y);
 
                 // The alpha from 0 to 1 becomes a colour alpha from 0 to 255, so the 2x2 quad's
                 // green tint fades along with the node.
-                spriteBatch.Draw(m_Blank, drawRect, null, new Color(0, 255, 0, (int)(255.0f * m_Nodes[i].a)), 0.0f, new Vector2(2.0f), SpriteEffects.None, newLayer);
+                spriteBatch.Draw(m_Blank, drawRect, null, new Color(0, 255, 0, (int)(255.0f * m_Nodes[i].alpha)), 0.0f, new Vector2(2.0f), SpriteEffects.None, newLayer);
             }
         }
 
