@@ -324,7 +324,7 @@ namespace Lumberjack
             else if (closestPointScalar < 0)
                 closestPointScalar = 0;
 
-            return a + distVec * closestPointScalar; ;
+            return a + distVec * closestPointScalar;
         }
     }
 }
